@@ -760,6 +760,9 @@ namespace NORROLIO
             [DllImport("User32.dll", CharSet = CharSet.Auto)]
             internal static extern int PostMessage(IntPtr wnd, int msg, IntPtr wP, IntPtr lP);
 
+            [DllImport("User32.dll", CharSet = CharSet.Auto)]
+            internal static extern int PostMessage(IntPtr wnd, uint msg, IntPtr wP, IntPtr lP);
+
             [DllImport("kernel32", CharSet = CharSet.Unicode)]
             internal static extern IntPtr LoadLibraryEx(string fileName, IntPtr dummy, int flags);
 

@@ -137,4 +137,23 @@ namespace NORROLIO.Common
 
         Export,
     }
+
+    /// <summary>
+    /// The private window messages MainWindow handles, tied to WindowMessageEnum. App posts
+    /// NORROLIO_ACTIVEWINDOW to a running instance, and OnUserSwitch posts NORROLIO_EXIT.
+    /// </summary>
+    public static class NORROLIOMessageDefine
+    {
+        public const int NORROLIO_START = (int)WindowMessageEnum.SentinelStart;
+        public const int NORROLIO_ACTIVEWINDOW = (int)WindowMessageEnum.SentinelStart;
+        public const int NORROLIO_SHOWLOGON = (int)WindowMessageEnum.ShowFingerLogon;
+        public const int NORROLIO_TOOLEFT = (int)WindowMessageEnum.ShowEnrollTooLeft;
+        public const int NORROLIO_TOORIGH = (int)WindowMessageEnum.ShowEnrollTooRight;
+        public const int NORROLIO_TOOSHORT = (int)WindowMessageEnum.ShowEnrollTooShort;
+        public const int NORROLIO_SAVEENROLLEDFIRST = (int)WindowMessageEnum.ShowEnrollUnknown;
+        public const int NORROLIO_ENROLLEND = (int)WindowMessageEnum.FingerCommit;
+        public const int NORROLIO_EXIT = (int)WindowMessageEnum.WindowClose;
+        public const int NORROLIO_END = (int)WindowMessageEnum.SentinelEnd;
+        public const int NORROLIO_DISPLAYSIZECHANGE = (int)WindowMessageEnum.WM_UPDATE_WINDOW;
+    }
 }

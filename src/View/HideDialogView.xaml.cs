@@ -4,9 +4,6 @@ using System.Windows.Threading;
 using System.Windows.Forms;
 using System.Media;
 using System.Security.Permissions;
-using NORROLIO.control;
-using NORROLIO.Resource;
-using NORROLIO.utils.wmi;
 using System.Management;
 
 namespace NORROLIO.View

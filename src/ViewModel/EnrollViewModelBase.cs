@@ -518,6 +518,16 @@ namespace NORROLIO.ViewModel
             }
         }
 
+        /// <summary>
+        /// The finger's name from the language dictionary, without leading spaces. The ID must be a
+        /// finger number.
+        /// </summary>
+        protected static string GetFingerName(string fingerID)
+        {
+            string name = System.Windows.Application.Current.TryFindResource(((FingerEnum)short.Parse(fingerID)).ToString()) as string;
+            return string.IsNullOrEmpty(name) ? name : name.TrimStart();
+        }
+
         protected virtual void ImagePropertyChange()
         {
         }

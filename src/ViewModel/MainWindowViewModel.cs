@@ -313,7 +313,7 @@ namespace NORROLIO.ViewModel
                 }
                 this.iUnspecifiedFingerCount = 0;
                 //比较指纹排序，存在的指纹赋值指纹对象，不存在指纹的设置 iUnspecifiedFingerCount
-                for (int i = 0; i < FingerDataAccess.Instance.FingerList.Count; i++)
+                for (int i = 0; i < dataArrayy.Length; i++)
                 {
                     IntPtr currentIntPtr = new IntPtr(allocatedIntPt.ToInt32() + Marshal.SizeOf(typeof(int)) * i);
 
