@@ -123,6 +123,12 @@ namespace NORROLIO.ViewModel
             {
                 this.SelectedItem.ElementValue = oldValue;
             }
+            else if (this.SelectedItem.Type == TextType && this.WebName == this.webSite.Url + "-" + oldValue)
+            {
+                // A site named by its address and user name, as AutomaticPasswordInformationViewModel
+                // keys it, follows the new user name.
+                this.WebName = this.webSite.Url + "-" + this.SelectedItem.ElementValue;
+            }
         }
 
         private void Delete()
