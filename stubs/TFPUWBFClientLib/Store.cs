@@ -50,7 +50,7 @@ namespace TFPUWBFClientLib
         private static readonly DataContractSerializer Serializer = new DataContractSerializer(typeof(StoreData));
 
         /// <summary>
-        /// The file; a test may point it elsewhere before the first use.
+        /// The file the stored data lives in.
         /// </summary>
         internal static string FilePath = Path.Combine(
             Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TFPUWBFClientLib", "store.xml");
