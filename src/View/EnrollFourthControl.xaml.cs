@@ -1,4 +1,6 @@
+using System.Windows.Input;
 using System.Windows.Controls;
+using NORROLIO.ViewModel;
 
 namespace NORROLIO.View
 {
@@ -10,6 +12,16 @@ namespace NORROLIO.View
         public EnrollFourthControl()
         {
             InitializeComponent();
+
+            // PreviewKeyDown runs before the button handles Tab, so selection returns to the first
+            // menu item.
+            closeBtn.PreviewKeyDown += (sender, e) =>
+            {
+                if (e.Key == Key.Tab)
+                {
+                    MainWindowViewModel.Instance.SetFirstItemSelected();
+                }
+            };
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Input;
 using NORROLIO.ViewModel;
 
@@ -46,7 +47,6 @@ namespace NORROLIO.View
 				SetViewHeight();
 				OK.Focus();
 			};
-			rootBorder.Height = 0;
 		}
 		#endregion
 
@@ -67,9 +67,11 @@ namespace NORROLIO.View
 		/// </summary>
 		private void SetViewHeight()
 		{
-			// Example: a root at 0 with a 40-high message gives 0 + 40 + 10 + 10 = 60, and the
-			// window becomes 90.
-			rootBorder.Height = rootBorder.ActualHeight + txtMsg.ActualHeight + txtMsg.Margin.Top + txtMsg.Margin.Bottom;
+			// The root is measured with no height limit, so it takes its whole content. Example: the
+			// 32-high header, the 10-high space, a 40-high message with its 20 of margins and the
+			// 42-high button row give 144, and the window becomes 174.
+			rootBorder.Measure(new Size(rootBorder.ActualWidth, double.PositiveInfinity));
+			rootBorder.Height = rootBorder.DesiredSize.Height;
 			this.MaxHeight = rootBorder.Height + SpanHeight;
 			this.Height = rootBorder.Height + SpanHeight;
 		}
