@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 
@@ -97,9 +96,12 @@ namespace TFPUWBFClientLib
             pendingFinger = 0;
         }
 
+        /// <summary>
+        /// 0x8004028A asks for the Windows password until it was given in this run.
+        /// </summary>
         public int SetFingerCredential()
         {
-            return 0;
+            return Store.PasswordGiven ? 0 : unchecked((int)0x8004028A);
         }
 
         public void QueryCurrentUserFingers(uint maxCount, IntPtr fingers, out uint count)
@@ -155,7 +157,7 @@ namespace TFPUWBFClientLib
             try
             {
                 StringBuilder text = new StringBuilder();
-                text.AppendLine(ExportHeader).AppendLine(Hash(password));
+                text.AppendLine(ExportHeader).AppendLine(Store.Hash(password));
                 foreach (KeyValuePair<string, List<int>> user in Store.Data.Fingers)
                 {
                     if ((allUsers || user.Key == Store.CurrentUser) && user.Value.Count > 0)
@@ -190,18 +192,14 @@ namespace TFPUWBFClientLib
             {
                 throw Store.Error(0x8004026D);
             }
-            if (lines[1] != Hash(password))
+            if (lines[1] != Store.Hash(password))
             {
                 throw Store.Error(0x8004026E);
             }
             foreach (string line in lines.Skip(2).Where(p => p.Length > 0))
             {
                 string[] parts = line.Split('\t');
-                List<int> fingers = Store.FingersOf(parts[0]);
-                foreach (int finger in parts[1].Split(',').Select(int.Parse).Where(p => !fingers.Contains(p)))
-                {
-                    fingers.Add(finger);
-                }
+                Store.Data.Fingers[parts[0]] = parts[1].Split(',').Select(int.Parse).ToList();
             }
             Store.Save();
         }
@@ -210,14 +208,6 @@ namespace TFPUWBFClientLib
         {
             Store.FingersOf(domainUser).RemoveAll(Store.ReadInts(fingers, count).Contains);
             Store.Save();
-        }
-
-        private static string Hash(string password)
-        {
-            using (SHA256 sha = SHA256.Create())
-            {
-                return Convert.ToBase64String(sha.ComputeHash(Encoding.UTF8.GetBytes(password ?? string.Empty)));
-            }
         }
 
         /// <summary>

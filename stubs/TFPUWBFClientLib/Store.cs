@@ -6,6 +6,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace TFPUWBFClientLib
 {
@@ -41,6 +43,10 @@ namespace TFPUWBFClientLib
         [DataMember] public bool AutoInput = true;
         [DataMember] public bool Notify;
         [DataMember] public List<WebSite> Sites = new List<WebSite>();
+        /// <summary>
+        /// Null until a Windows password is set.
+        /// </summary>
+        [DataMember] public string WindowsPasswordHash;
     }
 
     internal static class Store
@@ -54,6 +60,12 @@ namespace TFPUWBFClientLib
         /// </summary>
         internal static string FilePath = Path.Combine(
             Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TFPUWBFClientLib", "store.xml");
+
+        /// <summary>
+        /// Whether the Windows password was given in this run: the service needs it to keep a
+        /// finger's credential. Memory only, so each start must give it again.
+        /// </summary>
+        internal static bool PasswordGiven;
 
         internal static StoreData Data
         {
@@ -140,6 +152,14 @@ namespace TFPUWBFClientLib
             int[] values = new int[count];
             Marshal.Copy(buffer, values, 0, values.Length);
             return values;
+        }
+
+        internal static string Hash(string password)
+        {
+            using (SHA256 sha = SHA256.Create())
+            {
+                return Convert.ToBase64String(sha.ComputeHash(Encoding.UTF8.GetBytes(password ?? string.Empty)));
+            }
         }
 
         /// <summary>

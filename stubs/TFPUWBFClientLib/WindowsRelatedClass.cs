@@ -1,6 +1,6 @@
 // Stand-in for the fingerprint service's COM library (TFPUWBFClientLib): the Windows account calls.
 // A plain stand-in for sign-in: the account facts come from the process's WindowsIdentity, and the
-// Windows password is kept in memory only, never set on the real account.
+// Windows password is kept as a hash in the stand-in's store file, never set on the real account.
 using System;
 using System.Diagnostics;
 using System.Security.Principal;
@@ -9,11 +9,6 @@ namespace TFPUWBFClientLib
 {
     public class WindowsRelatedClass : IWindowsRelated
     {
-        /// <summary>
-        /// Null until a password is set: then the empty password verifies.
-        /// </summary>
-        private static string windowsPassword;
-
         public void IsAdminProcess(ref int isAdmin)
         {
             isAdmin = new WindowsPrincipal(WindowsIdentity.GetCurrent()).IsInRole(WindowsBuiltInRole.Administrator) ? 1 : 0;
@@ -39,15 +34,19 @@ namespace TFPUWBFClientLib
 
         public void VerifyWindowsPassword(string password)
         {
-            if ((windowsPassword ?? string.Empty) != (password ?? string.Empty))
+            // Until a password is set, the empty password verifies.
+            if ((Store.Data.WindowsPasswordHash ?? Store.Hash(string.Empty)) != Store.Hash(password))
             {
                 throw Store.Error(0x80040267);
             }
+            Store.PasswordGiven = true;
         }
 
         public void SetWindowsPassword(string password)
         {
-            windowsPassword = password;
+            Store.Data.WindowsPasswordHash = Store.Hash(password);
+            Store.Save();
+            Store.PasswordGiven = true;
         }
 
         public void StartProcess(int runAsAdmin, string arguments, string fileName)
