@@ -1,6 +1,6 @@
 // Stand-in for the fingerprint service's COM library (TFPUWBFClientLib): the service's stored data
-// (enrolled fingers, settings, saved web sites), kept in one small file under the user's
-// application-data folder so that it lasts from one start to the next.
+// (enrolled fingers, settings, saved web sites, a hash of the Windows password), kept in one small
+// file under the user's application-data folder so that it lasts from one start to the next.
 using System;
 using System.Collections.Generic;
 using System.IO;
