@@ -273,7 +273,7 @@ namespace NORROLIO
                         // The current process has no main window this early in startup, so it is
                         // skipped here. Only another instance that shows a window and has the same
                         // owner matches.
-                        if ((p.MainWindowHandle != IntPtr.Zero) && (GetProcessUserName(p.Id).Equals(CurrentUserName)))
+                        if ((p.MainWindowHandle != IntPtr.Zero) && (string.Equals(GetProcessUserName(p.Id), CurrentUserName)))
                         {
                             return p;
                         }
@@ -653,8 +653,10 @@ namespace NORROLIO
                     NORROLIO.Common.LogHelper.Write(string.Format("Current Language path:{0}", filePath));
                     // If the file's root is not a ResourceDictionary, the cast yields null and the
                     // default language file is used.
-                    currentLangResource = XamlReader.Load(new FileStream(filePath, FileMode.Open,
-                                              FileAccess.Read)) as ResourceDictionary;
+                    using (FileStream langStream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
+                    {
+                        currentLangResource = XamlReader.Load(langStream) as ResourceDictionary;
+                    }
                 }
             }
             catch (System.IO.FileNotFoundException ex)
@@ -697,6 +699,7 @@ namespace NORROLIO
                 SafeNativeMethods.SetProcessDPIAware();
                 IntPtr ptr = SafeNativeMethods.GetDC(IntPtr.Zero);
                 _currentDPI = SafeNativeMethods.GetDeviceCaps(ptr, LOGPIXELSX);
+                SafeNativeMethods.ReleaseDC(IntPtr.Zero, ptr);
 
             }
             catch (Exception ex)
@@ -774,6 +777,8 @@ namespace NORROLIO
             #region 获取全局DC
             [DllImport("user32")]
             extern internal static IntPtr GetDC(IntPtr ptr);
+            [DllImport("user32")]
+            extern internal static int ReleaseDC(IntPtr hWnd, IntPtr hdc);
             [DllImport("user32.dll", EntryPoint = "SetProcessDPIAware")]
             extern internal static bool SetProcessDPIAware();
 
@@ -783,6 +788,7 @@ namespace NORROLIO
         }
 
         #region DEVMODE
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
         public struct DEVMODE
         {
             private const int CCHDEVICENAME = 32;

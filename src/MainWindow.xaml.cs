@@ -83,7 +83,7 @@ namespace NORROLIO
             // to the import list.
             help.PreviewKeyDown += (sender, e) =>
             {
-                if (e.Key == Key.Up || (e.Key == Key.LeftShift && e.Key == Key.Tab))
+                if (e.Key == Key.Up || (e.Key == Key.Tab && Keyboard.Modifiers == ModifierKeys.Shift))
                 {
                     if (settinglistbox.Visibility == Visibility.Visible)
                     {
@@ -101,13 +101,7 @@ namespace NORROLIO
             SystemEvents.SessionEnding += SystemEvents_SessionEnding;
             SystemEvents.SessionSwitch += SystemEvents_SessionSwitch;
 
-            SystemEvents.DisplaySettingsChanged += (sender, e) =>
-            {
-                // Adding and removing one unit leaves Width unchanged but makes WPF lay the window
-                // out again after a display change.
-                this.Width += 1;
-                this.Width -= 1;
-            };
+            SystemEvents.DisplaySettingsChanged += SystemEvents_DisplaySettingsChanged;
 
             // Maximising is undone at once. The window sizes itself to the work area and keeps
             // itself centred there.
@@ -261,6 +255,7 @@ namespace NORROLIO
             {
                 if (e.Key == Key.Down)
                 {
+                    settinglistbox.SelectedIndex = -1;
                     if (enrollListbox.Visibility == Visibility.Visible)
                     {
                         enrollListbox.Focus();
@@ -303,6 +298,14 @@ namespace NORROLIO
         /// If another handler already cancelled the session end, nothing is done. The flag makes
         /// the shutdown request happen only once.
         /// </summary>
+        private void SystemEvents_DisplaySettingsChanged(object sender, EventArgs e)
+        {
+            // Adding and removing one unit leaves Width unchanged but makes WPF lay the window
+            // out again after a display change.
+            this.Width += 1;
+            this.Width -= 1;
+        }
+
         private void SystemEvents_SessionEnding(object sender, SessionEndingEventArgs e)
         {
             if (e.Cancel)
@@ -679,12 +682,14 @@ namespace NORROLIO
             }
         }
 
+        private IntPtr devNotificationHandle;
+
         /// <summary>
         /// UnRegisterHidNotification
         /// </summary>
         private void UnRegisterHidNotification()
         {
-            USBDeviceHelper.UnregisterDeviceNotification(App.NORROLIOMainWindwHandle);
+            USBDeviceHelper.UnregisterDeviceNotification(devNotificationHandle);
         }
 
         /// <summary>
@@ -704,7 +709,8 @@ namespace NORROLIO
             IntPtr devBroadcastDevInterfaceBuffer = Marshal.AllocHGlobal(size);
             Marshal.StructureToPtr(devBroadcastDevInterface, devBroadcastDevInterfaceBuffer, true);
 
-            IntPtr devNotificationHandle = USBDeviceHelper.RegisterDeviceNotification(App.NORROLIOMainWindwHandle, devBroadcastDevInterfaceBuffer, 4);
+            devNotificationHandle = USBDeviceHelper.RegisterDeviceNotification(App.NORROLIOMainWindwHandle, devBroadcastDevInterfaceBuffer, 4);
+            Marshal.FreeHGlobal(devBroadcastDevInterfaceBuffer);
 
             if (devNotificationHandle == IntPtr.Zero)
             {
@@ -769,6 +775,7 @@ namespace NORROLIO
             UnRegisterHidNotification();
             SystemEvents.SessionEnding -= SystemEvents_SessionEnding;
             SystemEvents.SessionSwitch -= SystemEvents_SessionSwitch;
+            SystemEvents.DisplaySettingsChanged -= SystemEvents_DisplaySettingsChanged;
             base.OnClosing(e);
         }
 
@@ -781,6 +788,9 @@ namespace NORROLIO
 
         [DllImport("user32")]
         private static extern IntPtr GetDC(IntPtr ptr);
+
+        [DllImport("user32")]
+        private static extern int ReleaseDC(IntPtr hWnd, IntPtr hdc);
 
         [DllImport("Gdi32.dll")]    //需要引用Gdi32.dll,这是一套图形设备接口（GDI）函数
         public static extern int GetDeviceCaps(    //该函数功能是取特定设备的设备环境信息
@@ -799,7 +809,9 @@ namespace NORROLIO
             try
             {
                 IntPtr hdc = GetDC(IntPtr.Zero);    //得到屏幕的DC,即全屏幕的句柄
-                return GetDeviceCaps(hdc, LOGPIXELSX);   //屏幕水平方向DPI
+                int dpi = GetDeviceCaps(hdc, LOGPIXELSX);   //屏幕水平方向DPI
+                ReleaseDC(IntPtr.Zero, hdc);
+                return dpi;
             }
             catch (System.Exception e)
             {

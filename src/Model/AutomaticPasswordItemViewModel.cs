@@ -114,6 +114,8 @@ namespace NORROLIO.Model
                 {
                     this.type = value;
                     this.OnPropertyChanged("Type");
+                    // The display form depends on Type, so it changes with it.
+                    this.OnPropertyChanged("EncrptValue");
                 }
             }
         }

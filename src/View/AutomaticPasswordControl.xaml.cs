@@ -36,13 +36,14 @@ namespace NORROLIO.View
             // and does nothing while it is null.
             AutomaticPasswordViewModel automaticPasswordViewModel = this.DataContext as AutomaticPasswordViewModel; ;
             // The preview phase runs before the list moves. Down sets the view model index one
-            // past the current row. Up sets it one before and stops at row 0.
+            // past the current row and stops at the last row. Up sets it one before and stops at
+            // row 0.
             this.listView.PreviewKeyDown += new KeyEventHandler(delegate(object sender, KeyEventArgs e)
             {
 
                 if (e.Key == Key.Down)
                 {
-                    if (((int)this.listView.SelectedIndex < this.listView.Items.Count) && automaticPasswordViewModel != null)
+                    if (((int)this.listView.SelectedIndex < this.listView.Items.Count - 1) && automaticPasswordViewModel != null)
                     {
                         automaticPasswordViewModel.ItemSelectIndex = this.listView.SelectedIndex + 1;
                     }

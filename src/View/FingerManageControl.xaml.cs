@@ -46,7 +46,7 @@ namespace NORROLIO.View
             {
                 if (e.Key == Key.Down)
                 {
-                    if (this.listView.SelectedIndex<this.listView.Items.Count)
+                    if (this.listView.SelectedIndex<this.listView.Items.Count - 1)
                     {
                         if (viewModel!=null)
                         {

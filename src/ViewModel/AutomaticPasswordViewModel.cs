@@ -473,12 +473,12 @@ namespace NORROLIO.ViewModel
             }
             else if (isDelete)
             {
-                // The flag is cleared before saving, so a failed save does not retry on the next
+                // The flag is cleared only after saving, so a failed save is retried on the next
                 // apply.
-                isDelete = false;
                 try
                 {
                     App.SettingClass.SaveChange();
+                    isDelete = false;
                     var msg = string.Format("{0}\n{1}", Application.Current.TryFindResource("IDS_MAIN_SAVE_T"), Application.Current.TryFindResource("IDS_WEB_SETTING_TAKE_EFFECT"));
                     NORROLIOMessageBoxViewModel.ShowMessage(this, msg, MessageType.OKType, IconType.InformationImageTemplate);
                 }
@@ -498,7 +498,7 @@ namespace NORROLIO.ViewModel
         /// </summary>
         private void ToDelete()
         {
-            // This local shadows the field; the field is set only after every removal succeeds.
+            // This local shadows the field; the field is set by each removal that succeeds.
             bool? isDelete = NORROLIOMessageBoxViewModel.ShowMessage((string)Application.Current.TryFindResource("IDS_PBI_DELETE1"), MessageType.OKCancelType, IconType.InformationImageTemplate);
             if (isDelete == true)
             {
@@ -506,15 +506,15 @@ namespace NORROLIO.ViewModel
                 {
                     // The loop iterates SelectedWebSiteItems and removes from WebSiteList, so the
                     // collection being enumerated is not modified. If one removal throws, the
-                    // remaining items stay and the pending flag is not set.
+                    // remaining items stay and the earlier removals are still pending.
                     foreach (var item in this.SelectedWebSiteItems)
                     {
                         // Native removal is keyed by WebName and is not persisted until ToApply
                         // calls SaveChange.
                         App.SettingClass.removeWebItem(item.WebName);
                         this.WebSiteList.Remove(item);
+                        this.isDelete = true;
                     }
-                    this.isDelete = true;
                 }
                 catch (COMException ex)
                 {

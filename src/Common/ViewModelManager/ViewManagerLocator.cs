@@ -13,7 +13,7 @@ namespace NORROLIO.Common.ViewModelManager
         /// <summary>
         /// store All registered views information
         /// </summary>
-        static SortedList<Type, ViewManagerInfo> serviceList = new SortedList<Type, ViewManagerInfo>();
+        static Dictionary<Type, ViewManagerInfo> serviceList = new Dictionary<Type, ViewManagerInfo>();
 
         /// <summary>
         /// Resolves ViewManagerBase
@@ -87,7 +87,7 @@ namespace NORROLIO.Common.ViewModelManager
             /// <summary>
             /// Save the service implement
             /// </summary>
-            static object serviceImp = null;
+            object serviceImp = null;
 
             /// <summary>
             /// Instancies the specified type.
@@ -97,10 +97,12 @@ namespace NORROLIO.Common.ViewModelManager
             private static object CreateInstance(Type type)
             {
                 // At registration the type is not yet in the list, so construction proceeds. A
-                // constructor parameter whose type is registered is given the stored instance.
-                if (ViewManagerLocator.serviceList.ContainsKey(type))
+                // constructor parameter whose type is registered is given the stored instance; a
+                // registered type whose instance is still null is constructed again.
+                ViewManagerInfo info;
+                if (ViewManagerLocator.serviceList.TryGetValue(type, out info) && info.serviceImp != null)
                 {
-                    return serviceImp;
+                    return info.serviceImp;
                 }
                 try
                 {
@@ -109,8 +111,7 @@ namespace NORROLIO.Common.ViewModelManager
                     ConstructorInfo ci = type.GetConstructors().First();
                     // Select is lazy: the parameters are created only when ToArray runs.
                     var parameters = ci.GetParameters().Select(parameter => CreateInstance(parameter.ParameterType));
-                    serviceImp = Activator.CreateInstance(type, parameters.ToArray());
-                    return serviceImp;
+                    return Activator.CreateInstance(type, parameters.ToArray());
                 }
                 catch
                 {
