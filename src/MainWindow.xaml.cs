@@ -789,9 +789,6 @@ namespace NORROLIO
         [DllImport("user32")]
         private static extern IntPtr GetDC(IntPtr ptr);
 
-        [DllImport("user32")]
-        private static extern int ReleaseDC(IntPtr hWnd, IntPtr hdc);
-
         [DllImport("Gdi32.dll")]    //需要引用Gdi32.dll,这是一套图形设备接口（GDI）函数
         public static extern int GetDeviceCaps(    //该函数功能是取特定设备的设备环境信息
              IntPtr hdc,                          // 设备环境句柄
@@ -810,7 +807,7 @@ namespace NORROLIO
             {
                 IntPtr hdc = GetDC(IntPtr.Zero);    //得到屏幕的DC,即全屏幕的句柄
                 int dpi = GetDeviceCaps(hdc, LOGPIXELSX);   //屏幕水平方向DPI
-                ReleaseDC(IntPtr.Zero, hdc);
+                App.SafeNativeMethods.ReleaseDC(IntPtr.Zero, hdc);
                 return dpi;
             }
             catch (System.Exception e)
