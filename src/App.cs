@@ -28,7 +28,7 @@ namespace NORROLIO
 
         private const string DefaultLangPath = @"Lang\DefaultLanuage.xaml";
         private const int LOGPIXELSX = 88;
-        private const int ShowMainWindowMsg = 1025;
+        private const int ShowMainWindowMsg = NORROLIOMessageDefine.NORROLIO_ACTIVEWINDOW;
 
         private static int _currentDPI = 0;
         private static String _currentLanguage = "en-US";
@@ -720,13 +720,13 @@ namespace NORROLIO
         /// </summary>
         public static string GetCurentDPIValue(int currentDPI)
         {
-            int fontSizeValue = 100;
+            int fontSizeValue = (int)SystemDPIEnum.DPI100;
             try
             {
                 // The threshold is strict: 150 returns "100" and 175 returns "165".
-                if (currentDPI > 150)
+                if (currentDPI > (int)SystemDPIEnum.DPI150)
                 {
-                    fontSizeValue = 165;
+                    fontSizeValue = (int)SystemDPIEnum.DPI165;
                 }
             }
             catch (Exception ex)

@@ -570,17 +570,17 @@ namespace NORROLIO
                         repeat = false;
                         switch (iRetValue)
                         {
-                            case -2147220890://0x80040266,
+                            case COMResult.INT32_COMMON_ERROR_ACCESS_DENIED:
                                 NORROLIOMessageBoxViewModel.ShowMessage((string)Application.Current.TryFindResource("IDS_STRING_CREDACCESSDENIED"), Common.MessageType.OKType, Common.IconType.ErrorImageTemplate);
                                 break;
-                            case -2147220877://0x80040273,
-                            case -2147220849://0x8004028F,
+                            case COMResult.INT32_COMMON_ERROR_INVALID_PARAM:
+                            case COMResult.INT32_COMMON_FAIL:
                                 NORROLIOMessageBoxViewModel.ShowMessage((string)Application.Current.TryFindResource("IDS_STRING_FALSESAVECRED"), Common.MessageType.OKType, Common.IconType.ErrorImageTemplate);
                                 break;
-                            case -2147220844://0x80040294
+                            case COMResult.INT32_COMMON_ERROR_DISABLE_SETTING:
                                 NORROLIOMessageBoxViewModel.ShowMessage((string)Application.Current.TryFindResource("IDS_STRING_CREDDISABLE"), Common.MessageType.OKType, Common.IconType.ErrorImageTemplate);
                                 break;
-                            case -2147220854://0x8004028A,  need to renew password.
+                            case COMResult.INT32_COMMON_FP_NOT_MATCHED: // need to renew password.
                                 repeat = ResetCredentialPasssord();
                                 break;
                             default:
@@ -709,7 +709,7 @@ namespace NORROLIO
             IntPtr devBroadcastDevInterfaceBuffer = Marshal.AllocHGlobal(size);
             Marshal.StructureToPtr(devBroadcastDevInterface, devBroadcastDevInterfaceBuffer, true);
 
-            devNotificationHandle = USBDeviceHelper.RegisterDeviceNotification(App.NORROLIOMainWindwHandle, devBroadcastDevInterfaceBuffer, 4);
+            devNotificationHandle = USBDeviceHelper.RegisterDeviceNotification(App.NORROLIOMainWindwHandle, devBroadcastDevInterfaceBuffer, USBDeviceHelper.DEVICE_NOTIFY_ALL_INTERFACE_CLASSES);
             Marshal.FreeHGlobal(devBroadcastDevInterfaceBuffer);
 
             if (devNotificationHandle == IntPtr.Zero)
@@ -730,11 +730,11 @@ namespace NORROLIO
                 string strMessage = string.Empty;
                 // The error text is chosen by the HRESULT at the end of the exception message.
                 // Anything else gets the generic save-failed text.
-                if (message.EndsWith("0x80098018"))
+                if (message.EndsWith(COMResult.WINBIO_E_DATABASE_FULL))
                 {
                     strMessage = Application.Current.TryFindResource("IDS_NOSLOT").ToString();
                 }
-                else if (message.EndsWith("0x8009802B"))
+                else if (message.EndsWith(COMResult.WINBIO_E_DUPLICATE_TEMPLATE))
                 {
                     strMessage = Application.Current.TryFindResource("IDS_ENROLLAPP_DEVICEBADTITEL").ToString();
                 }

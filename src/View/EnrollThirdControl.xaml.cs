@@ -58,7 +58,7 @@ namespace NORROLIO.View
 
         private void AutoPlay()
         {
-            if (currentIndex > 51)
+            if (currentIndex > PlayEnrollImageHelp.MaxCount)
             {
                 currentIndex = 1;
             }

@@ -179,7 +179,7 @@ namespace NORROLIO.ViewModel
             // Elapsed fires on a thread-pool thread. AutoReset is true, but the handler stops the
             // timer, so each Start gives roughly one tick after 1000 ms.
             this.timer = new System.Timers.Timer();
-            this.timer.Interval = 1000;
+            this.timer.Interval = TIMESPAN;
             this.timer.AutoReset = true;
             this.timer.Elapsed += new ElapsedEventHandler(this.timer_Elapsed);
             LoadProgressData();

@@ -289,7 +289,7 @@ namespace NORROLIO.ViewModel
                     
                     // Only this COM error code gets a message box; other COM errors are just
                     // logged.
-                    if (ex.Message.Trim().EndsWith("0x80098007"))
+                    if (ex.Message.Trim().EndsWith(COMResult.WINBIO_E_ENROLLMENT_IN_PROGRESS))
                     {
                         NORROLIOMessageBoxViewModel.ShowMessage((string)Application.Current.TryFindResource("IDS_STRING_MUTEXENROLLMENT"),
                                 MessageType.OKType, IconType.ErrorImageTemplate);
@@ -1005,9 +1005,9 @@ namespace NORROLIO.ViewModel
                 // Above 150 DPI, "help.hta" becomes "help165.hta". The default-language fallback
                 // is checked before this, so a missing high-DPI file is not replaced by the normal
                 // one.
-                if(App.CurrentDPI > 150)
+                if(App.CurrentDPI > (int)SystemDPIEnum.DPI150)
                 {
-                    helpFilePath = helpFilePath.Replace(HelpExtensions, 165.ToString() + HelpExtensions);
+                    helpFilePath = helpFilePath.Replace(HelpExtensions, ((int)SystemDPIEnum.DPI165).ToString() + HelpExtensions);
                 }
 
                 if (!File.Exists(helpFilePath))
@@ -1117,7 +1117,7 @@ namespace NORROLIO.ViewModel
             App.ResetEnrollCom(TFPUWBFClientLib.OpenSessionCode.UserSwitch);
             LogHelper.WriteWithMethod("NORROLIO EXIT");
             // PostMessage queues the message and returns without waiting for it to be handled.
-            App.SafeNativeMethods.PostMessage(App.NORROLIOMainWindwHandle, 1032, IntPtr.Zero, IntPtr.Zero);
+            App.SafeNativeMethods.PostMessage(App.NORROLIOMainWindwHandle, NORROLIOMessageDefine.NORROLIO_EXIT, IntPtr.Zero, IntPtr.Zero);
             LogHelper.WriteWithMethod("NORROLIO EXITED");
         }
     }
