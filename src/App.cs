@@ -246,7 +246,6 @@ namespace NORROLIO
                         // name keeps its previous value.
                         _currentUserName = mo["UserName"].ToString();
                     }
-                    moc = null;
                 }
             }
             catch (Exception ex)
@@ -455,7 +454,7 @@ namespace NORROLIO
 
             mainViewModel.LoadComData();
             mainViewModel.ShowFirstPage();
-            NORROLIO.ViewModel.MainWindowViewModel.Instance.MainWindowViewManager.ShowView<MainWindow>((MainWindowViewModel)mainViewModel);
+            mainViewModel.MainWindowViewManager.ShowView<MainWindow>(mainViewModel);
 
         }
 

@@ -476,14 +476,14 @@ namespace NORROLIO
 
                     // Only arrivals are acted on. sensorDeviceChanged is set after the recovery
                     // attempt, so OnEnrollEnd can see that the sensor changed mid-enrolment.
-                    if (((System.IntPtr)winParam).ToInt32() == USBDeviceHelper.DBT_DEVICEARRIVAL)
+                    if (winParam.ToInt32() == USBDeviceHelper.DBT_DEVICEARRIVAL)
                     {
                         LogHelper.Write("Receive device arrival message.");
                         OnNORROLIODeviceChanged(ptrParam);
                         sensorDeviceChanged = true;
 
                     }
-                    else if (((System.IntPtr)winParam).ToInt32() == USBDeviceHelper.DBT_DEVICEREMOVECOMPLETE)
+                    else if (winParam.ToInt32() == USBDeviceHelper.DBT_DEVICEREMOVECOMPLETE)
                     {
                         LogHelper.Write("Receive device remove message.");
                     }
@@ -525,7 +525,7 @@ namespace NORROLIO
         {
             var viewModel = new CredentialPassword();
             bool? bRtn = viewModel.ShowDialog();
-            if (bRtn != null && (bool)bRtn == true)
+            if (bRtn == true)
             {
                 return true;
             }
@@ -896,8 +896,8 @@ namespace NORROLIO
             // 1280 DIP gives 1.5.
             dDpi = (1.0 * devmode.dmPelsWidth / System.Windows.SystemParameters.WorkArea.Width);
 
-            nWidth = (int)devmode.dmPelsWidth;
-            nHeight = (int)devmode.dmPelsHeight;
+            nWidth = devmode.dmPelsWidth;
+            nHeight = devmode.dmPelsHeight;
 
             var widthExceed = this.Width * dDpi > nWidth;
             var heightExceed = this.Height * dDpi > nHeight;
@@ -921,8 +921,8 @@ namespace NORROLIO
             App.SafeNativeMethods.EnumDisplaySettings(null, ENUM_CURRENT_SETTINGS, ref devmode);
             // The full display resolution is only a fallback. It is used when the monitor lookup
             // below throws, and rcWork then stays zero, so no offset is added.
-            nMonitorWidth = (int)devmode.dmPelsWidth;
-            nMonitorHeight = (int)devmode.dmPelsHeight;
+            nMonitorWidth = devmode.dmPelsWidth;
+            nMonitorHeight = devmode.dmPelsHeight;
 
             // StateChanged also calls this on minimise. In that case nothing is measured or moved.
             // A setting change seen while minimised is replayed through WM_SYSCOMMAND in WndProc.

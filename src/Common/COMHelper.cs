@@ -128,7 +128,7 @@ namespace NORROLIO.Common
 
             if (key != null)
             {
-                return  Application.Current.TryFindResource(key) as string; ;
+                return Application.Current.TryFindResource(key) as string;
             }
             return String.Empty;
         }

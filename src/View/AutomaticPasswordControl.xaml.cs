@@ -34,7 +34,7 @@ namespace NORROLIO.View
             });
             // This is captured once at construction. The arrow handler keeps using this instance
             // and does nothing while it is null.
-            AutomaticPasswordViewModel automaticPasswordViewModel = this.DataContext as AutomaticPasswordViewModel; ;
+            AutomaticPasswordViewModel automaticPasswordViewModel = this.DataContext as AutomaticPasswordViewModel;
             // The preview phase runs before the list moves. Down sets the view model index one
             // past the current row and stops at the last row. Up sets it one before and stops at
             // row 0.
@@ -43,14 +43,14 @@ namespace NORROLIO.View
 
                 if (e.Key == Key.Down)
                 {
-                    if (((int)this.listView.SelectedIndex < this.listView.Items.Count - 1) && automaticPasswordViewModel != null)
+                    if ((this.listView.SelectedIndex < this.listView.Items.Count - 1) && automaticPasswordViewModel != null)
                     {
                         automaticPasswordViewModel.ItemSelectIndex = this.listView.SelectedIndex + 1;
                     }
                 }
                 if (e.Key == Key.Up)
                 {
-                    if ((int)this.listView.SelectedIndex > 0 && automaticPasswordViewModel != null)
+                    if (this.listView.SelectedIndex > 0 && automaticPasswordViewModel != null)
                     {
                         automaticPasswordViewModel.ItemSelectIndex = this.listView.SelectedIndex - 1;
                     }

@@ -42,7 +42,7 @@ public object Sender {get;set;}
         // ignored.
         if (!(this.Sender is EnrollFifthViewModel))
         {
-            LogHelper.WriteWithMethod(String.Format("sender is not EnrollFifthViewModel:return"));
+            LogHelper.WriteWithMethod("sender is not EnrollFifthViewModel:return");
 
             return;
         }
@@ -137,7 +137,7 @@ public object Sender {get;set;}
         // Only the fourth enrolment page handles image notices.
         if (!(this.Sender is EnrollFourthViewModel))
         {
-            LogHelper.WriteWithMethod(String.Format("sender is not EnrollFourthViewModel:return"));
+            LogHelper.WriteWithMethod("sender is not EnrollFourthViewModel:return");
             return;
         }
         EnrollFourthViewModel eFourthModel = this.Sender as EnrollFourthViewModel;

@@ -586,7 +586,7 @@ namespace NORROLIO.ViewModel
         private bool CanEdit()
         {
             // Edit requires exactly one selected website.
-            if (this.SelectedWebSiteItem != null && this.SelectedWebSiteItems.Count == 1 && this.SelectedWebSiteItem != null)
+            if (this.SelectedWebSiteItem != null && this.SelectedWebSiteItems.Count == 1)
                 return true;
             return false;
         }

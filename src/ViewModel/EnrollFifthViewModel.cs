@@ -193,10 +193,10 @@ namespace NORROLIO.ViewModel
             : this()
         {
             this.SelectFingerID = finger;
-            // The ID goes through int, short and FingerEnum, and the enum member's name is used as
+            // The ID goes through int and FingerEnum, and the enum member's name is used as
             // the resource key. A non-numeric ID throws here, outside the try below. A missing
             // resource gives null.
-            this.SelectFinger = (string)Application.Current.TryFindResource(((FingerEnum)(short)int.Parse(this.SelectFingerID)).ToString());
+            this.SelectFinger = (string)Application.Current.TryFindResource(((FingerEnum)int.Parse(this.SelectFingerID)).ToString());
             // TrimStart is applied only to non-empty text; null or empty stays as it is.
             this.SelectFinger = string.IsNullOrEmpty(this.SelectFinger) ? this.SelectFinger : this.SelectFinger.TrimStart();
 

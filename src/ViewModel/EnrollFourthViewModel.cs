@@ -96,7 +96,7 @@ namespace NORROLIO.ViewModel
             // SelectFingerID must be a numeric string whose value is a FingerEnum member; the enum
             // name is the resource key. A non-numeric ID throws here, outside the try below, so
             // the page is not built.
-            SelectFinger = Application.Current.TryFindResource(((FingerEnum)(short)int.Parse(SelectFingerID)).ToString()) as string;
+            SelectFinger = Application.Current.TryFindResource(((FingerEnum)int.Parse(SelectFingerID)).ToString()) as string;
 
             //remove the space.
             SelectFinger = string.IsNullOrEmpty(SelectFinger) ? SelectFinger : SelectFinger.TrimStart();

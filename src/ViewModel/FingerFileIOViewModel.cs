@@ -7,7 +7,6 @@ namespace NORROLIO.ViewModel
     using System.Linq;
     using System.Windows;
     using System.Windows.Input;
-    using NORROLIO.View;
 
     public class FingerFileIOViewModel : DialogViewModelBase
     {
@@ -210,7 +209,6 @@ namespace NORROLIO.ViewModel
                     }
 
                     // Message Box for success
-                    var messageBoxView = new NORROLIOMessageBoxView();
                     if (this.currentType == WindowType.Import)
                     {
                         NORROLIOMessageBoxViewModel.ShowMessage(this, (string)Application.Current.TryFindResource("IDS_IMPORT_OK"), MessageType.OKType, IconType.InformationImageTemplate);
@@ -224,7 +222,6 @@ namespace NORROLIO.ViewModel
                 }
                 catch (System.Runtime.InteropServices.COMException comExp)
                 {
-                    var msgBox = new NORROLIOMessageBoxView();
                     if (!string.IsNullOrEmpty(COMHelper.Instance.GetResource(comExp)))
                     {
                         NORROLIOMessageBoxViewModel.ShowMessage(this, COMHelper.Instance.GetResource(comExp), MessageType.OKType, IconType.ErrorImageTemplate);
@@ -284,12 +281,12 @@ namespace NORROLIO.ViewModel
                 NORROLIOMessageBoxViewModel.ShowMessage(this, (string)Application.Current.TryFindResource("IDS_PASS_IS_NULL"), MessageType.OKType, IconType.ErrorImageTemplate);
                 flag = false;
             }
-            else if (this.PassWord.ToArray().Count() < 8)
+            else if (this.PassWord.Length < 8)
             {
                 NORROLIOMessageBoxViewModel.ShowMessage(this, string.Format((string)Application.Current.TryFindResource("IDS_STRING_PWDMINLEN"), "8"), MessageType.OKType, IconType.InformationImageTemplate);
                 flag = false;
             }
-            else if (this.PassWord.ToArray().Count() > 50)
+            else if (this.PassWord.Length > 50)
             {
                 NORROLIOMessageBoxViewModel.ShowMessage(this, string.Format((string)Application.Current.TryFindResource("IDS_STRING_PWDMAXLEN"), "50"), MessageType.OKType, IconType.InformationImageTemplate);
                 flag = false;

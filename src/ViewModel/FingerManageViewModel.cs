@@ -154,7 +154,7 @@ namespace NORROLIO.ViewModel
                 foreach (var item in fingerID)
                 {
                     //更新本地数据
-                    FingerprintModel fModel = FingerDataAccess.Instance.GetFingerModel((FingerEnum)(short)item);
+                    FingerprintModel fModel = FingerDataAccess.Instance.GetFingerModel((FingerEnum)item);
                     // The local FingerprintModel is updated in place rather than reloaded, so
                     // FingerList stays in step with the native delete.
                     fModel.IsHasRecord = false;
@@ -189,7 +189,7 @@ namespace NORROLIO.ViewModel
                 List<string> domainuserList = deleteFingerList.Select(p => p.DomainUserName).Distinct().ToList();
                 if (domainuserList == null)
                 {
-                    LogHelper.Write(string.Format("domainuserList is null" ));
+                    LogHelper.Write("domainuserList is null");
                     return;
                 }
                 foreach (string domainUserName in domainuserList)
@@ -197,7 +197,7 @@ namespace NORROLIO.ViewModel
                     List<FingerManagerInfoMoel> deleteList = deleteFingerList.FindAll(p => p.DomainUserName == domainUserName);
                     if (deleteList == null)
                     {
-                        LogHelper.Write(string.Format("deleteList is null"));
+                        LogHelper.Write("deleteList is null");
                         continue;
                     }
                     var fingerIDS = from item in deleteList
@@ -328,7 +328,7 @@ namespace NORROLIO.ViewModel
                             }
                             else
                             {
-                                 str = (string)Application.Current.TryFindResource(((FingerEnum)(short)int.Parse(item.FingerprintID)).ToString());
+                                 str = (string)Application.Current.TryFindResource(((FingerEnum)int.Parse(item.FingerprintID)).ToString());
                             }
                             FingerItems.Add(new FingerManagerInfoMoel()
                             {
@@ -369,7 +369,7 @@ namespace NORROLIO.ViewModel
                         }
                         else
                         {
-                             str = (string)Application.Current.TryFindResource(((FingerEnum)(short)item.FingerID).ToString());
+                             str = (string)Application.Current.TryFindResource(((FingerEnum)item.FingerID).ToString());
                         }
                         FingerItems.Add(new FingerManagerInfoMoel()
                         {

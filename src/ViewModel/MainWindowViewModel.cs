@@ -376,7 +376,7 @@ namespace NORROLIO.ViewModel
                 // here and only the log records it.
                 this.AllUserFingerList.Clear();
 
-                for (int userindex = 0; userindex < (long)usUserCount; userindex++)
+                for (int userindex = 0; userindex < usUserCount; userindex++)
                 {
                     String domainNameString = string.Empty;
                     String userNameString = string.Empty;
@@ -686,11 +686,11 @@ namespace NORROLIO.ViewModel
         /// </summary>
         private void RegisterUserEvent()
         {
-            this.Items.CollectionChanged += new NotifyCollectionChangedEventHandler((object sender, NotifyCollectionChangedEventArgs e) => RegisterCollectionChanged(sender, e));
-            this.SettingItems.CollectionChanged += new NotifyCollectionChangedEventHandler((object sender, NotifyCollectionChangedEventArgs e) => RegisterCollectionChanged(sender, e));
-            this.FingerManageItems.CollectionChanged += new NotifyCollectionChangedEventHandler((object sender, NotifyCollectionChangedEventArgs e) => RegisterCollectionChanged(sender, e));
-            this.ImportItems.CollectionChanged += new NotifyCollectionChangedEventHandler((object sender, NotifyCollectionChangedEventArgs e) => RegisterCollectionChanged(sender, e));
-            this.BrowserItems.CollectionChanged += new NotifyCollectionChangedEventHandler((object sender, NotifyCollectionChangedEventArgs e) => RegisterCollectionChanged(sender, e));
+            this.Items.CollectionChanged += RegisterCollectionChanged;
+            this.SettingItems.CollectionChanged += RegisterCollectionChanged;
+            this.FingerManageItems.CollectionChanged += RegisterCollectionChanged;
+            this.ImportItems.CollectionChanged += RegisterCollectionChanged;
+            this.BrowserItems.CollectionChanged += RegisterCollectionChanged;
         }
         #endregion
 
