@@ -37,24 +37,24 @@ namespace NORROLIO
         private static string _currentUserName = String.Empty;
         private static string _currentDomain = string.Empty;
         private static TFPUWBFClientLib.FPEnroll _norrolioCom = null;
-        private static TFPUWBFClientLib.IWindowsRelated _isWindowRelated = null;
+        private static TFPUWBFClientLib.IWindowsRelated _windowRelated = null;
         private static TFPUWBFClientLib.Setting _settingClass = null;
 
         //NORROLIO main window handle
-        private static IntPtr _TFPUmainwindwHandle = IntPtr.Zero;
+        private static IntPtr _TFPUmainWindowHandle = IntPtr.Zero;
 
 
         #region Properties
-        public static IntPtr NORROLIOMainWindwHandle
+        public static IntPtr NORROLIOMainWindowHandle
         {
             get
             {
                 // The handle is cached once it is nonzero and is re-read while it is still zero.
-                if (_TFPUmainwindwHandle == IntPtr.Zero)
+                if (_TFPUmainWindowHandle == IntPtr.Zero)
                 {
-                    _TFPUmainwindwHandle = Process.GetCurrentProcess().MainWindowHandle;
+                    _TFPUmainWindowHandle = Process.GetCurrentProcess().MainWindowHandle;
                 }
-                return _TFPUmainwindwHandle;
+                return _TFPUmainWindowHandle;
             }
         }
         public static TFPUWBFClientLib.IFPEnroll NORROLIOCom
@@ -168,13 +168,13 @@ namespace NORROLIO
         {
             get
             {
-                if (_isWindowRelated == null)
+                if (_windowRelated == null)
                 {
                     // No try here: a failed construction throws to the caller. InitUserData and
                     // IsInvalidUser call this inside their own try blocks.
-                    _isWindowRelated = new WindowsRelatedClass();
+                    _windowRelated = new WindowsRelatedClass();
                 }
-                return App._isWindowRelated;
+                return App._windowRelated;
             }
         }
 
@@ -237,9 +237,9 @@ namespace NORROLIO
         {
             try
             {
-                using (ManagementClass cimobject1 = new ManagementClass("Win32_ComputerSystem"))
+                using (ManagementClass computerSystemClass = new ManagementClass("Win32_ComputerSystem"))
                 {
-                    ManagementObjectCollection moc = cimobject1.GetInstances();
+                    ManagementObjectCollection moc = computerSystemClass.GetInstances();
                     foreach (ManagementBaseObject mo in moc)
                     {
                         // If UserName is null, ToString throws; the exception is logged and the
@@ -393,13 +393,13 @@ namespace NORROLIO
                     if (norrolioProcess != null)
                     {
                         // Sets the cached handle to the other instance's window, so the
-                        // NORROLIOMainWindwHandle getter returns it instead of this process's handle.
-                        _TFPUmainwindwHandle = norrolioProcess.MainWindowHandle;
-                        SafeNativeMethods.SetForegroundWindow(NORROLIOMainWindwHandle);
+                        // NORROLIOMainWindowHandle getter returns it instead of this process's handle.
+                        _TFPUmainWindowHandle = norrolioProcess.MainWindowHandle;
+                        SafeNativeMethods.SetForegroundWindow(NORROLIOMainWindowHandle);
                         // Posted rather than sent, so this process does not wait on the other
                         // window before exiting.
-                        SafeNativeMethods.PostMessage(NORROLIOMainWindwHandle, ShowMainWindowMsg, IntPtr.Zero, IntPtr.Zero);
-                        NORROLIO.Common.LogHelper.Write(string.Format("MainWindow Handle:{0}  Message Type:{1}", NORROLIOMainWindwHandle, ShowMainWindowMsg));
+                        SafeNativeMethods.PostMessage(NORROLIOMainWindowHandle, ShowMainWindowMsg, IntPtr.Zero, IntPtr.Zero);
+                        NORROLIO.Common.LogHelper.Write(string.Format("MainWindow Handle:{0}  Message Type:{1}", NORROLIOMainWindowHandle, ShowMainWindowMsg));
                     }
                     ExitApp();
                     return;
@@ -717,7 +717,7 @@ namespace NORROLIO
         /// <summary>
         /// 根据系统DPI获取TFPU font size参数
         /// </summary>
-        public static string GetCurentDPIValue(int currentDPI)
+        public static string GetCurrentDPIValue(int currentDPI)
         {
             int fontSizeValue = (int)SystemDPIEnum.DPI100;
             try
@@ -853,7 +853,7 @@ namespace NORROLIO
         /// <summary>
         /// 切换窗口焦点
         /// </summary>
-        public static void SwitchWindowFoucs()
+        public static void SwitchWindowFocus()
         {
             // Showing and closing another window moves activation away first, and then the main
             // window is activated again.

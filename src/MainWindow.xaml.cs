@@ -47,29 +47,29 @@ namespace NORROLIO
             borderHeader.MouseLeftButtonDown += borderHeader_MouseLeftButtonDown;
             // Each heading is shown only while its list is collapsed or hidden, so exactly one of
             // the pair is visible.
-            settinglistbox.IsVisibleChanged += (e, i) =>
+            settinglistbox.IsVisibleChanged += (sender, args) =>
             {
                 txtSetting.Visibility = settinglistbox.Visibility == Visibility.Visible ? Visibility.Collapsed : Visibility.Visible;
             };
 
-            browseListbox.IsVisibleChanged += (e, i) =>
+            browseListbox.IsVisibleChanged += (sender, args) =>
             {
                 txtBrowse.Visibility = browseListbox.Visibility == Visibility.Visible ? Visibility.Collapsed : Visibility.Visible;
             };
 
-            fingerListbox.IsVisibleChanged += (e, i) =>
+            fingerListbox.IsVisibleChanged += (sender, args) =>
             {
                 txtFinger.Visibility = fingerListbox.Visibility == Visibility.Visible ? Visibility.Collapsed : Visibility.Visible;
             };
 
-            enrollListbox.Loaded += (e, i) =>
+            enrollListbox.Loaded += (sender, args) =>
             {
                 enrollListbox.Focus();
             };
 
             // The device notification is registered once the window has loaded. The first entry is
             // selected so keyboard navigation starts there.
-            Loaded += (e, i) =>
+            Loaded += (sender, args) =>
             {
                 RegisterHidNotification();
                 enrollListbox.Focus();
@@ -105,7 +105,7 @@ namespace NORROLIO
 
             // Maximising is undone at once. The window sizes itself to the work area and keeps
             // itself centred there.
-            this.StateChanged += (e, i) =>
+            this.StateChanged += (sender, args) =>
             {
                 if (this.WindowState == WindowState.Maximized)
                 {
@@ -380,14 +380,14 @@ namespace NORROLIO
                     needActive = false;
                     // The resize is posted rather than run here. It then happens after this
                     // message returns, through the NORROLIO_DISPLAYSIZECHANGE case.
-                    App.SafeNativeMethods.PostMessage(App.NORROLIOMainWindwHandle, NORROLIOMessageDefine.NORROLIO_DISPLAYSIZECHANGE, IntPtr.Zero, IntPtr.Zero);
+                    App.SafeNativeMethods.PostMessage(App.NORROLIOMainWindowHandle, NORROLIOMessageDefine.NORROLIO_DISPLAYSIZECHANGE, IntPtr.Zero, IntPtr.Zero);
                     handled = true;
                     break;
 
                 case WM_SETTINGCHANGE:
                     LogHelper.Write("Reveive message  WM_SETTINGCHANGE");
                     needActive = false;
-                    App.SafeNativeMethods.PostMessage(App.NORROLIOMainWindwHandle, NORROLIOMessageDefine.NORROLIO_DISPLAYSIZECHANGE, IntPtr.Zero, IntPtr.Zero);
+                    App.SafeNativeMethods.PostMessage(App.NORROLIOMainWindowHandle, NORROLIOMessageDefine.NORROLIO_DISPLAYSIZECHANGE, IntPtr.Zero, IntPtr.Zero);
                     // UpdateWindowsPosition does nothing while minimised. The change is therefore
                     // remembered here and replayed when the next WM_SYSCOMMAND arrives.
                     if (WindowState == WindowState.Minimized)
@@ -404,7 +404,7 @@ namespace NORROLIO
                     if (settingHasChanged)
                     {
                         LogHelper.Write("Reveive message  WM_SYSCOMMAND");
-                        App.SafeNativeMethods.PostMessage(App.NORROLIOMainWindwHandle, WM_DISPLAYCHANGE, IntPtr.Zero, IntPtr.Zero);
+                        App.SafeNativeMethods.PostMessage(App.NORROLIOMainWindowHandle, WM_DISPLAYCHANGE, IntPtr.Zero, IntPtr.Zero);
                     }
 
                     settingHasChanged = false;
@@ -521,10 +521,10 @@ namespace NORROLIO
         /// [en] App.NORROLIOCom.SetFingerCredential, Need to renew password, 0x8004028A
         /// [ch] App.NORROLIOCom.SetFingerCredential，需要重新输入密码, 0x8004028A
         /// </summary>
-        private bool ResetCredentialPasssord()
+        private bool ResetCredentialPassword()
         {
-            var viewModel = new CredentialPassword();
-            bool? bRtn = viewModel.ShowDialog();
+            var dialog = new CredentialPassword();
+            bool? bRtn = dialog.ShowDialog();
             if (bRtn == true)
             {
                 return true;
@@ -581,7 +581,7 @@ namespace NORROLIO
                                 NORROLIOMessageBoxViewModel.ShowMessage((string)Application.Current.TryFindResource("IDS_STRING_CREDDISABLE"), Common.MessageType.OKType, Common.IconType.ErrorImageTemplate);
                                 break;
                             case COMResult.INT32_COMMON_FP_NOT_MATCHED: // need to renew password.
-                                repeat = ResetCredentialPasssord();
+                                repeat = ResetCredentialPassword();
                                 break;
                             default:
                                 repeat = false;
@@ -594,10 +594,10 @@ namespace NORROLIO
                     NORROLIOMessageBoxViewModel.ShowMessage((string)Application.Current.TryFindResource("IDS_STRING_FALSESAVECRED"), Common.MessageType.OKType, Common.IconType.ErrorImageTemplate);
                 }
                 //手指编号
-                var lastContro = MainWindowViewModel.Instance.RightContentObject as EnrollFifthControl;
-                if (lastContro != null)
+                var lastControl = MainWindowViewModel.Instance.RightContentObject as EnrollFifthControl;
+                if (lastControl != null)
                 {
-                    var viewModel = lastContro.DataContext as EnrollFifthViewModel;
+                    var viewModel = lastControl.DataContext as EnrollFifthViewModel;
                     var fpStatus = FingerDataAccess.Instance.FingerList.FirstOrDefault(p => p.FingerprintID == viewModel.SelectFingerID);
                     if (fpStatus != null)
                     {
@@ -709,7 +709,7 @@ namespace NORROLIO
             IntPtr devBroadcastDevInterfaceBuffer = Marshal.AllocHGlobal(size);
             Marshal.StructureToPtr(devBroadcastDevInterface, devBroadcastDevInterfaceBuffer, true);
 
-            devNotificationHandle = USBDeviceHelper.RegisterDeviceNotification(App.NORROLIOMainWindwHandle, devBroadcastDevInterfaceBuffer, USBDeviceHelper.DEVICE_NOTIFY_ALL_INTERFACE_CLASSES);
+            devNotificationHandle = USBDeviceHelper.RegisterDeviceNotification(App.NORROLIOMainWindowHandle, devBroadcastDevInterfaceBuffer, USBDeviceHelper.DEVICE_NOTIFY_ALL_INTERFACE_CLASSES);
             Marshal.FreeHGlobal(devBroadcastDevInterfaceBuffer);
 
             if (devNotificationHandle == IntPtr.Zero)
@@ -842,9 +842,9 @@ namespace NORROLIO
 
             try
             {
-                IntPtr TargetHwnd = App.MonitorFromRect(ref windowRect, MONITOR_DEFAULTTONEAREST);
+                IntPtr monitorHandle = App.MonitorFromRect(ref windowRect, MONITOR_DEFAULTTONEAREST);
                 monitorInfo.cbSize = Marshal.SizeOf(monitorInfo);
-                App.GetMonitorInfo(TargetHwnd, ref monitorInfo);
+                App.GetMonitorInfo(monitorHandle, ref monitorInfo);
 
                 nMonitorWidth = monitorInfo.rcWork.right - monitorInfo.rcWork.left;
                 nMonitorHeight = monitorInfo.rcWork.bottom - monitorInfo.rcWork.top;
@@ -942,9 +942,9 @@ namespace NORROLIO
 
             try
             {
-                IntPtr TargetHwnd = App.MonitorFromRect(ref windowRect, MONITOR_DEFAULTTONEAREST);
+                IntPtr monitorHandle = App.MonitorFromRect(ref windowRect, MONITOR_DEFAULTTONEAREST);
                 monitorInfo.cbSize = Marshal.SizeOf(monitorInfo);
-                App.GetMonitorInfo(TargetHwnd, ref monitorInfo);
+                App.GetMonitorInfo(monitorHandle, ref monitorInfo);
 
                 nMonitorWidth = monitorInfo.rcWork.right - monitorInfo.rcWork.left;
                 nMonitorHeight = monitorInfo.rcWork.bottom - monitorInfo.rcWork.top;

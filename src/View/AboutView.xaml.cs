@@ -12,7 +12,7 @@ namespace NORROLIO.View
 
             // Enter and Escape both run OKCommand. The key is marked handled even when the
             // DataContext is not an AboutViewModel, so no default or cancel button sees it.
-            this.PreviewKeyDown += (object sendre, KeyEventArgs e) =>
+            this.PreviewKeyDown += (object sender, KeyEventArgs e) =>
             {
                 if (e.Key == Key.Enter || e.Key == Key.Escape)
                 {

@@ -24,16 +24,16 @@ namespace NORROLIO.View
                 }
             };
 
-            this.Loaded += (e, i) =>
+            this.Loaded += (sender, args) =>
             {
-                App.SwitchWindowFoucs();
+                App.SwitchWindowFocus();
             };
 
             // Preview events tunnel down from this control, so any mouse press inside it refocuses
             // before children handle it.
-            this.PreviewMouseDown += (e, i) =>
+            this.PreviewMouseDown += (sender, args) =>
             {
-                App.SwitchWindowFoucs();
+                App.SwitchWindowFocus();
             };
         }
     }

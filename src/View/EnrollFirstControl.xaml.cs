@@ -20,8 +20,8 @@ namespace NORROLIO.View
 			};
 			// PasswordBox.Password is not a dependency property and cannot be bound, so Tag
 			// mirrors it for bindings.
-			pwd.PasswordChanged += (e,i)=> { pwd.Tag = pwd.Password; };
-            confirmPwd.PasswordChanged += (e, i) => { confirmPwd.Tag = confirmPwd.Password; };
+			pwd.PasswordChanged += (sender, args) => { pwd.Tag = pwd.Password; };
+            confirmPwd.PasswordChanged += (sender, args) => { confirmPwd.Tag = confirmPwd.Password; };
             // Enter anywhere inside the control runs NextCommand, the same as clicking Next.
             this.KeyDown += (sender, e) =>
             {

@@ -22,12 +22,12 @@ namespace NORROLIO.View
         {
             currentIndex = 1;
             InitializeComponent();
-            Loaded += (e, i) =>
+            Loaded += (sender, args) =>
             {
                 AutoPlay();
             };
             // Disposing the timer on Unloaded stops further frame updates.
-            Unloaded += (e, i) =>
+            Unloaded += (sender, args) =>
                             {
                                 Dispose();
                             };

@@ -33,13 +33,13 @@ namespace NORROLIO.View
                 this.DragMove();
             };
             //获取PasswordBox的值
-            this.tbPassword.PasswordChanged += (e, i) =>
+            this.tbPassword.PasswordChanged += (sender, args) =>
             {
                 // Tag mirrors the password because PasswordBox.Password cannot be bound. The
                 // PasswordChanged handlers set in XAML run as well.
                 this.tbPassword.Tag = this.tbPassword.Password;
             };
-            this.tbConfirm.PasswordChanged += (e, i) =>
+            this.tbConfirm.PasswordChanged += (sender, args) =>
             {
                 this.tbConfirm.Tag = this.tbConfirm.Password;
             };

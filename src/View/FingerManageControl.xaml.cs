@@ -20,12 +20,12 @@ namespace NORROLIO.View
 
         private bool IsCtrlKey=false;
 
-        private List<int> fingerArrarry;
+        private List<int> selectedFingerIDs;
 
         public FingerManageControl()
         {
             InitializeComponent();
-            this.Loaded += (e, i) =>
+            this.Loaded += (sender, args) =>
             {
                 // Runs on Loaded because the list's template parts exist only then. If Loaded
                 // fires again, the walk just sets the same fill again.
@@ -143,12 +143,12 @@ namespace NORROLIO.View
             {
                 AddItems();
             };
-            this.fingerArrarry = new List<int>();
+            this.selectedFingerIDs = new List<int>();
         }
 
         private void ClearSeletedItems()
         {
-            fingerArrarry.Clear();
+            selectedFingerIDs.Clear();
         }
 
         /// <summary>
@@ -158,21 +158,21 @@ namespace NORROLIO.View
         /// </summary>
         private void AddItems()
         {
-            fingerArrarry.Clear();
+            selectedFingerIDs.Clear();
             if (this.listView.SelectedItems != null && this.listView.SelectedItems.Count > 0)
             {
                 for (int i = 0; i < this.listView.SelectedItems.Count; i++)
                 {
                     NORROLIO.Model.FingerManagerInfoMoel finger = (NORROLIO.Model.FingerManagerInfoMoel)this.listView.SelectedItems[i];
-                    if (!fingerArrarry.Exists(p => p == finger.ID))
+                    if (!selectedFingerIDs.Exists(p => p == finger.ID))
                     {
-                        fingerArrarry.Add(finger.ID);
+                        selectedFingerIDs.Add(finger.ID);
                     }
                 }
             }
             // The same list instance is assigned every time, so ClearSeletedItems also empties
             // what the delete button holds.
-            this.btnDelete.CommandParameter = fingerArrarry;
+            this.btnDelete.CommandParameter = selectedFingerIDs;
         }
 
         /// <summary>

@@ -20,8 +20,8 @@ namespace NORROLIO.View
 			// The window has no system chrome, so a press on any area not taken by a control drags
 			// it.
 			this.MouseLeftButtonDown += (sender, e) => DragMove();
-			OK.Loaded += (e, i) => OK.Focus();
-			this.PreviewKeyDown += (sendre, e) =>
+			OK.Loaded += (sender, args) => OK.Focus();
+			this.PreviewKeyDown += (sender, e) =>
 			{
 				if (e.Key == Key.Return)
 				{
@@ -42,7 +42,7 @@ namespace NORROLIO.View
 				}
 			};
 
-			this.Loaded += (e, i) => 
+			this.Loaded += (sender, args) => 
 			{
 				SetViewHeight();
 				OK.Focus();

@@ -75,18 +75,18 @@ public object Sender {get;set;}
                                                     // is queued, so the main window sees a completed
                                                     // bar.
                                                     eFifthVM.SetProgressBarEnrollSuccess(); 
-                                                        Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadStart(() => { App.SafeNativeMethods.PostMessage(App.NORROLIOMainWindwHandle, (uint)UserMessageCode.WM_VERIFY_ENROLL, IntPtr.Zero, IntPtr.Zero); }));
+                                                        Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadStart(() => { App.SafeNativeMethods.PostMessage(App.NORROLIOMainWindowHandle, (uint)UserMessageCode.WM_VERIFY_ENROLL, IntPtr.Zero, IntPtr.Zero); }));
                                                     break;
             case NotifyCode.FP_ENROLL_SUCCESS:
-                 App.SafeNativeMethods.PostMessage(App.NORROLIOMainWindwHandle, (uint)UserMessageCode.WM_SHOWVERIFYFIN, IntPtr.Zero, IntPtr.Zero);
+                 App.SafeNativeMethods.PostMessage(App.NORROLIOMainWindowHandle, (uint)UserMessageCode.WM_SHOWVERIFYFIN, IntPtr.Zero, IntPtr.Zero);
                  break;
             case NotifyCode.FP_READER_NOT_READY:
-                 App.SafeNativeMethods.PostMessage(App.NORROLIOMainWindwHandle, (uint)UserMessageCode.WM_READER_NOT_READY, IntPtr.Zero, IntPtr.Zero);
+                 App.SafeNativeMethods.PostMessage(App.NORROLIOMainWindowHandle, (uint)UserMessageCode.WM_READER_NOT_READY, IntPtr.Zero, IntPtr.Zero);
            break;
             // Both codes post the same message.
             case NotifyCode.FP_LESS_MIN_TEMPLATES:
             case NotifyCode.FP_BAD_TEMPLATE:
-                  App.SafeNativeMethods.PostMessage(App.NORROLIOMainWindwHandle, (uint)UserMessageCode.WM_LESS_MIN_TEMPLATES, IntPtr.Zero, IntPtr.Zero);
+                  App.SafeNativeMethods.PostMessage(App.NORROLIOMainWindowHandle, (uint)UserMessageCode.WM_LESS_MIN_TEMPLATES, IntPtr.Zero, IntPtr.Zero);
            break;
            case NotifyCode.FP_MUTEX_ENROLLMENT:
            ToShowMessageResetEnroll("IDS_STRING_MUTEXENROLLMENT");
@@ -101,7 +101,7 @@ public object Sender {get;set;}
            case NotifyCode.FP_INVALID_DEVICE:
            break;
            default:
-                 Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadStart(() => { App.SafeNativeMethods.PostMessage(App.NORROLIOMainWindwHandle, (uint)UserMessageCode.WM_ENROLL_ERROR, IntPtr.Zero, IntPtr.Zero); }));
+                 Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadStart(() => { App.SafeNativeMethods.PostMessage(App.NORROLIOMainWindowHandle, (uint)UserMessageCode.WM_ENROLL_ERROR, IntPtr.Zero, IntPtr.Zero); }));
            break;
         }           
     }    

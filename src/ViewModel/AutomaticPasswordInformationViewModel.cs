@@ -127,7 +127,7 @@ namespace NORROLIO.ViewModel
                 NORROLIOMessageBoxViewModel.ShowMessage(this, (string)Application.Current.TryFindResource("IDS_PBIEI_EMPTY_USERNAME"), MessageType.OKType, IconType.ErrorImageTemplate);
                 result = false;
             }
-            else if (item.ElementName == (string)Application.Current.TryFindResource("IDS_PBI_LIST_USERPASSWORD") && string.IsNullOrEmpty(Item.ElementValue))
+            else if (Item.ElementName == (string)Application.Current.TryFindResource("IDS_PBI_LIST_USERPASSWORD") && string.IsNullOrEmpty(Item.ElementValue))
             {
                 NORROLIOMessageBoxViewModel.ShowMessage(this, (string)Application.Current.TryFindResource("IDS_PBIEI_EMPTY_PASSWORD"), MessageType.OKType, IconType.ErrorImageTemplate);
                 result = false;
@@ -136,12 +136,12 @@ namespace NORROLIO.ViewModel
             {
                 // Key of a saved entry: the site URL, a dash, then the user name. For example,
                 // "site" and "u1" give "site-u1".
-                string CurrentURL = CurrentWebItem.Url + "-" + Item.ElementValue;
-                var currentItem = WebList.FirstOrDefault(p => p.WebName == CurrentURL);
-                var item = userList.FirstOrDefault(p => p.ElementValue == Item.ElementValue);
+                string currentUrl = CurrentWebItem.Url + "-" + Item.ElementValue;
+                var currentItem = WebList.FirstOrDefault(p => p.WebName == currentUrl);
+                var sameUserItem = userList.FirstOrDefault(p => p.ElementValue == Item.ElementValue);
                 // Rejected only when an entry with this key exists, some site already uses the
                 // name, and the name differs from the one the dialog opened with.
-                if (item != null && currentItem != null && item.ElementValue != oldUserName)
+                if (sameUserItem != null && currentItem != null && sameUserItem.ElementValue != oldUserName)
                 {
                     NORROLIOMessageBoxViewModel.ShowMessage(this, (string)Application.Current.TryFindResource("IDS_PBIEI_SAME_NAME"), MessageType.OKType, IconType.ErrorImageTemplate);
                     result = false;
@@ -189,31 +189,31 @@ namespace NORROLIO.ViewModel
                     // that many structs.
                     int itemCount = (int)App.SettingClass.QueryInputItemCount(web.WebName);
                     _WebInputItem[] oInputItem = new _WebInputItem[itemCount];
-                    for (int Item = 0; Item < itemCount; Item++)
+                    for (int index = 0; index < itemCount; index++)
                     {
-                        oInputItem[Item].m_strId = string.Empty;
-                        oInputItem[Item].m_strName = string.Empty;
-                        oInputItem[Item].m_strType = string.Empty;
-                        oInputItem[Item].m_strValue = string.Empty;
+                        oInputItem[index].m_strId = string.Empty;
+                        oInputItem[index].m_strName = string.Empty;
+                        oInputItem[index].m_strType = string.Empty;
+                        oInputItem[index].m_strValue = string.Empty;
                     }
                     int itemSize = Marshal.SizeOf(oInputItem[0]) * itemCount;
                     IntPtr itemIntPtr = Marshal.AllocHGlobal(itemSize);
-                    for (int Item = 0; Item < itemCount; Item++)
+                    for (int index = 0; index < itemCount; index++)
                     {
                         // Entry address is the base plus the struct size times the index. With a
                         // 16-byte struct, index 2 starts 32 bytes in.
-                        IntPtr ItemPtr = new IntPtr(itemIntPtr.ToInt64() + Marshal.SizeOf(typeof(_WebInputItem)) * Item);
-                        Marshal.StructureToPtr(oInputItem[Item], ItemPtr, false);
+                        IntPtr itemPtr = new IntPtr(itemIntPtr.ToInt64() + Marshal.SizeOf(typeof(_WebInputItem)) * index);
+                        Marshal.StructureToPtr(oInputItem[index], itemPtr, false);
                     }
                     // Passed by ref, so only the count given back is read from the buffer.
                     uint newItemCount = (uint)itemCount;
                     App.SettingClass.QueryInputItem(web.WebName, itemIntPtr, ref newItemCount);
                     bool isFindUserName = false;
-                    for (int Item = 0; Item < newItemCount; Item++)
+                    for (int index = 0; index < newItemCount; index++)
                     {
-                        IntPtr ItemPtr = new IntPtr(itemIntPtr.ToInt64() + Marshal.SizeOf(typeof(_WebInputItem)) * Item);
-                        oInputItem[Item] = (_WebInputItem)Marshal.PtrToStructure(ItemPtr, typeof(_WebInputItem));
-                        if (oInputItem[Item].m_strType == TextType)
+                        IntPtr itemPtr = new IntPtr(itemIntPtr.ToInt64() + Marshal.SizeOf(typeof(_WebInputItem)) * index);
+                        oInputItem[index] = (_WebInputItem)Marshal.PtrToStructure(itemPtr, typeof(_WebInputItem));
+                        if (oInputItem[index].m_strType == TextType)
                         {
                             // A second text field on the same site ends the scan, so each site
                             // adds at most one user name.
@@ -224,10 +224,10 @@ namespace NORROLIO.ViewModel
                             userList.Add(new AutomaticPasswordItemViewModel()
                             {
                                 ElementName = (string)Application.Current.TryFindResource("IDS_PBI_LIST_USERNAME"),
-                                Name = oInputItem[Item].m_strName,
-                                ElementValue = string.IsNullOrEmpty(oInputItem[Item].m_strValue) ? oInputItem[Item].m_strId : oInputItem[Item].m_strValue,
-                                ID = oInputItem[Item].m_strId,
-                                Type = oInputItem[Item].m_strType
+                                Name = oInputItem[index].m_strName,
+                                ElementValue = string.IsNullOrEmpty(oInputItem[index].m_strValue) ? oInputItem[index].m_strId : oInputItem[index].m_strValue,
+                                ID = oInputItem[index].m_strId,
+                                Type = oInputItem[index].m_strType
                             });
                             isFindUserName = true;
                         }

@@ -132,7 +132,7 @@ namespace NORROLIO.ViewModel
         /// <summary>
         /// 编辑按钮是否可用
         /// </summary>
-        private bool isEnalbedEdit = true;
+        private bool isEnabledEdit = true;
         /// <summary>
         /// 编辑按钮是否可用
         /// </summary>
@@ -140,14 +140,14 @@ namespace NORROLIO.ViewModel
         {
             get
             {
-                return this.isEnalbedEdit;
+                return this.isEnabledEdit;
             }
 
             set
             {
-                if (this.isEnalbedEdit != value)
+                if (this.isEnabledEdit != value)
                 {
-                    this.isEnalbedEdit = value;
+                    this.isEnabledEdit = value;
                     this.OnPropertyChanged("IsEnabledEdit");
                 }
             }
@@ -204,12 +204,12 @@ namespace NORROLIO.ViewModel
         /// <summary>
         /// 标识原始值
         /// </summary>
-        private bool orignalInput;
+        private bool originalInput;
 
         /// <summary>
         /// 标识原始值
         /// </summary>
-        private bool orignalNotify;
+        private bool originalNotify;
 
         private bool isDelete = false;
 
@@ -399,15 +399,15 @@ namespace NORROLIO.ViewModel
         {
             try
             {
-                bool isChecked = false;
-                bool isChecked1 = false;
-                App.SettingClass.QueryBrowserSetting(out isChecked, out isChecked1);
-                this.IsCheckedInput = isChecked;
-                this.IsCheckedNotify = isChecked1;
+                bool queriedInput = false;
+                bool queriedNotify = false;
+                App.SettingClass.QueryBrowserSetting(out queriedInput, out queriedNotify);
+                this.IsCheckedInput = queriedInput;
+                this.IsCheckedNotify = queriedNotify;
                 // These snapshots let ToApply write to the native component only when a flag
                 // differs from what was loaded or last saved.
-                this.orignalInput = isChecked;
-                this.orignalNotify = isChecked1;
+                this.originalInput = queriedInput;
+                this.originalNotify = queriedNotify;
 
                 if (this.IsCheckedInput)
                 {
@@ -448,7 +448,7 @@ namespace NORROLIO.ViewModel
         {
             // A changed flag takes the set-and-save path. Otherwise a pending deletion needs only
             // SaveChange to persist it.
-            if (this.orignalNotify != this.IsCheckedNotify || this.orignalInput != IsCheckedInput)
+            if (this.originalNotify != this.IsCheckedNotify || this.originalInput != IsCheckedInput)
             {
                 try
                 {
@@ -457,8 +457,8 @@ namespace NORROLIO.ViewModel
                     this.isDelete = false;
                     // The snapshots are updated only after SaveChange returns, so a failed save
                     // still counts as a change on the next apply.
-                    this.orignalInput = this.IsCheckedInput;
-                    this.orignalNotify = this.IsCheckedNotify;
+                    this.originalInput = this.IsCheckedInput;
+                    this.originalNotify = this.IsCheckedNotify;
                     var msg = string.Format("{0}\n{1}", Application.Current.TryFindResource("IDS_MAIN_SAVE_T"), Application.Current.TryFindResource("IDS_WEB_SETTING_TAKE_EFFECT"));
                     NORROLIOMessageBoxViewModel.ShowMessage(this, msg, MessageType.OKType, IconType.InformationImageTemplate);
                 }

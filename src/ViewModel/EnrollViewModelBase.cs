@@ -73,7 +73,7 @@ namespace NORROLIO.ViewModel
         /// <summary>
         /// These start as true, but the constructor sets Previous to false.
         /// </summary>
-        private bool isEnalbedPrevious = true;
+        private bool isEnabledPrevious = true;
         private bool isEnalbedNext = true;
 
         private bool isShowRun = true;
@@ -380,16 +380,15 @@ namespace NORROLIO.ViewModel
         {
             get
             {
-                return this.isEnalbedPrevious;
+                return this.isEnabledPrevious;
             }
 
             set
             {
-                // The backing field keeps the misspelling "Enalbed". The notification name must
-                // keep the property's spelling "IsEnabledPrevious".
-                if (this.isEnalbedPrevious != value)
+                // The notification name must keep the property's spelling "IsEnabledPrevious".
+                if (this.isEnabledPrevious != value)
                 {
-                    this.isEnalbedPrevious = value;
+                    this.isEnabledPrevious = value;
                     this.OnPropertyChanged("IsEnabledPrevious");
                 }
             }

@@ -99,10 +99,10 @@ namespace NORROLIO.ViewModel
                 List<FingerManagerInfoMoel> deleteList = new List<FingerManagerInfoMoel>();
                 foreach (var fID in deleteFingerList)
                 {
-                    FingerManagerInfoMoel temp = FingerItems.FirstOrDefault(p => p.ID == fID);
-                    if (temp != null)
+                    FingerManagerInfoMoel row = FingerItems.FirstOrDefault(p => p.ID == fID);
+                    if (row != null)
                     {
-                        deleteList.Add(temp);
+                        deleteList.Add(row);
                     }
                 }
 

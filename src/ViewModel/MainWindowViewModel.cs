@@ -269,7 +269,7 @@ namespace NORROLIO.ViewModel
                 uint uiFingerCount = 0;
                 //oringin count is 10, but count 11 for Vista or window7 system user bug,the 1th finger id =0
                 //window8.1 system the 1th finger Id = 6
-                int[] dataArrayy = new int[11];
+                int[] dataArray = new int[11];
                 // This is eleven 4-byte ints, so 44 bytes. Slot i is read at byte offset 4 * i,
                 // e.g. slot 3 at offset 12.
                 int sizeOfData = Marshal.SizeOf(typeof(int)) * 11;
@@ -313,15 +313,15 @@ namespace NORROLIO.ViewModel
                 }
                 this.iUnspecifiedFingerCount = 0;
                 //比较指纹排序，存在的指纹赋值指纹对象，不存在指纹的设置 iUnspecifiedFingerCount
-                for (int i = 0; i < dataArrayy.Length; i++)
+                for (int i = 0; i < dataArray.Length; i++)
                 {
                     IntPtr currentIntPtr = new IntPtr(allocatedIntPt.ToInt32() + Marshal.SizeOf(typeof(int)) * i);
 
-                    dataArrayy[i] = (int)Marshal.PtrToStructure(currentIntPtr, typeof(int));
-                    LogHelper.Write(String.Format("Current user finger data from COM: {0}", dataArrayy[i]));
+                    dataArray[i] = (int)Marshal.PtrToStructure(currentIntPtr, typeof(int));
+                    LogHelper.Write(String.Format("Current user finger data from COM: {0}", dataArray[i]));
                     // An id that maps to a known finger model marks that model as recorded. Ids
                     // above 10 are handled separately below.
-                    FingerprintModel fingerModel = FingerDataAccess.Instance.GetFingerModel((FingerEnum)dataArrayy[i]);
+                    FingerprintModel fingerModel = FingerDataAccess.Instance.GetFingerModel((FingerEnum)dataArray[i]);
 
                     if (fingerModel != null)
                     {
@@ -333,11 +333,11 @@ namespace NORROLIO.ViewModel
 
                     // Ids above 10 count as unspecified, and a model named after the id is added
                     // only once. A repeated id raises the count but does not grow the list.
-                    if (dataArrayy[i] > 10)
+                    if (dataArray[i] > 10)
                     {
-                        if (FingerDataAccess.Instance.FingerList.Exists((FingerprintModel p) => p.FingerprintID == dataArrayy[i].ToString()) == false)
+                        if (FingerDataAccess.Instance.FingerList.Exists((FingerprintModel p) => p.FingerprintID == dataArray[i].ToString()) == false)
                         {
-                            FingerprintModel updateFingerPrint = new FingerprintModel(dataArrayy[i].ToString());
+                            FingerprintModel updateFingerPrint = new FingerprintModel(dataArray[i].ToString());
 
                             updateFingerPrint.IsHasRecord = true;
                             updateFingerPrint.IsCheckedFinger = false;
@@ -346,7 +346,7 @@ namespace NORROLIO.ViewModel
                         }
 
                         this.iUnspecifiedFingerCount++;
-                        LogHelper.Write(String.Format("run in else, get an unspecified fingers.finger id = {0}.", dataArrayy[i]));
+                        LogHelper.Write(String.Format("run in else, get an unspecified fingers.finger id = {0}.", dataArray[i]));
                     }
                 }
 
@@ -927,12 +927,12 @@ namespace NORROLIO.ViewModel
             {
                 try
                 {
-                    FingerLogonViewModel test = new FingerLogonViewModel();
-                    this.MainWindowViewManager.ShowDialog<FingerLogonControl>(this, test);
+                    FingerLogonViewModel viewModel = new FingerLogonViewModel();
+                    this.MainWindowViewManager.ShowDialog<FingerLogonControl>(this, viewModel);
 
                     // A null result, with neither success nor failure reported, closes the
                     // application.
-                    if (test.IsVerifySuccess == null)
+                    if (viewModel.IsVerifySuccess == null)
                     {
                         Application.Current.Shutdown();
                         return;
@@ -1117,7 +1117,7 @@ namespace NORROLIO.ViewModel
             App.ResetEnrollCom(TFPUWBFClientLib.OpenSessionCode.UserSwitch);
             LogHelper.WriteWithMethod("NORROLIO EXIT");
             // PostMessage queues the message and returns without waiting for it to be handled.
-            App.SafeNativeMethods.PostMessage(App.NORROLIOMainWindwHandle, NORROLIOMessageDefine.NORROLIO_EXIT, IntPtr.Zero, IntPtr.Zero);
+            App.SafeNativeMethods.PostMessage(App.NORROLIOMainWindowHandle, NORROLIOMessageDefine.NORROLIO_EXIT, IntPtr.Zero, IntPtr.Zero);
             LogHelper.WriteWithMethod("NORROLIO EXITED");
         }
     }

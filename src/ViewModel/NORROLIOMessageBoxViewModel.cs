@@ -52,7 +52,7 @@ namespace NORROLIO.ViewModel
 					SetOKCancelType();
 					break;
 				case MessageType.OKType:
-					SetWarningType();
+					SetOKType();
 					break;
 			}
 
@@ -96,7 +96,7 @@ namespace NORROLIO.ViewModel
 			CancelContent = (string)Application.Current.TryFindResource("IDS_CANCEL");
 		}
 
-		private void SetWarningType()
+		private void SetOKType()
 		{
 			CancelVisibility = Visibility.Collapsed;
 			OkContent = (string)Application.Current.TryFindResource("IDS_OK");

@@ -102,7 +102,7 @@ namespace NORROLIO.ViewModel
         {
             // Reads current service values; SystemSettingItem is never reassigned, so the
             // constructor's PropertyChanged handler stays attached.
-            CopySettingItem = GetSttting();
+            CopySettingItem = GetSetting();
             CloneUtil.CopyObject(CopySettingItem, SystemSettingItem);
             // Baseline for the off-to-on check in ToApply; static, so every instance shares it.
             oldBootValue = SystemSettingItem.IsCheckedBoot;
@@ -118,13 +118,13 @@ namespace NORROLIO.ViewModel
         {
             try
             {
-                bool b = true;
+                bool isSingleAllowed = true;
                 this.IsEnabledSingle = this.SystemSettingItem.IsCheckedBoot;
                 ISetting settingClient = new SettingClass();
-                settingClient.QueryWBFLogonSetting(out b);
-                if (!b)
+                settingClient.QueryWBFLogonSetting(out isSingleAllowed);
+                if (!isSingleAllowed)
                 {
-                    this.IsEnabledSingle = this.SystemSettingItem.IsCheckedBoot ? b : false;
+                    this.IsEnabledSingle = this.SystemSettingItem.IsCheckedBoot ? isSingleAllowed : false;
                 }
             }
             catch (COMException ex)
@@ -133,7 +133,7 @@ namespace NORROLIO.ViewModel
             }        
         }
 
-        private SystemSettingModel GetSttting()
+        private SystemSettingModel GetSetting()
         {
             SystemSettingModel systemSettingItem = new SystemSettingModel();
             try
@@ -215,7 +215,7 @@ namespace NORROLIO.ViewModel
         {
             // Any difference from a fresh service read counts as a change, and that read also
             // resets SettingMessage.
-            return !IsEqualed(this.SystemSettingItem, this.GetSttting());
+            return !IsEqualed(this.SystemSettingItem, this.GetSetting());
         }
 
         /// <summary>

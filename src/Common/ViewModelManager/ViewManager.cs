@@ -63,12 +63,12 @@ namespace NORROLIO.Common.ViewModelManager
             };
             // For a window, GetWindow returns the window itself, so it is added to the list
             // directly.
-            win.Loaded += (e, i) =>
+            win.Loaded += (sender, args) =>
             {
                 ViewManagerLocator.ResolveViewManager<ViewManager>().RegisterView(win);
             };
 
-            win.Unloaded += (e, i) =>
+            win.Unloaded += (sender, args) =>
             {
                 ViewManagerLocator.ResolveViewManager<ViewManager>().UnRegisterView(win);
             };
