@@ -590,10 +590,10 @@ namespace NORROLIO
         /// <summary>
         /// Check whether there are other Administrator's instance
         /// </summary>
-        /// <returns>true:not instance</returns>
+        /// <returns>true: an administrator instance holds the mutex</returns>
         private bool CheckMultiAdministratorInstance()
         {
-            bool flag = true;
+            bool exists = true;
             try
             {
                 NORROLIOAdministratorMutex = Mutex.OpenExisting(MutexAdminName);
@@ -601,14 +601,14 @@ namespace NORROLIO
             catch (WaitHandleCannotBeOpenedException)
             {
                 NORROLIO.Common.LogHelper.Write("Mutex does not exist.");
-                flag = false;
+                exists = false;
             }
             catch (UnauthorizedAccessException ex)
             {
                 NORROLIO.Common.LogHelper.Write("Unauthorized access: {0}", ex.Message);
-                flag = false;
+                exists = false;
             }
-            return flag;
+            return exists;
         }
 
 

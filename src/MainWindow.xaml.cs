@@ -460,7 +460,7 @@ namespace NORROLIO
                     NORROLIO.ViewModel.EnrollShowImageViewModel.ShowImageView((ImageBrush)Application.Current.TryFindResource("TooLeftBrush"));
                     break;
 
-                case NORROLIOMessageDefine.NORROLIO_TOORIGH:
+                case NORROLIOMessageDefine.NORROLIO_TOORIGHT:
                     NORROLIO.ViewModel.EnrollShowImageViewModel.ShowImageView((ImageBrush)Application.Current.TryFindResource("TooRightBrush"));
                     break;
 

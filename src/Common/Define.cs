@@ -148,7 +148,7 @@ namespace NORROLIO.Common
         public const int NORROLIO_ACTIVEWINDOW = (int)WindowMessageEnum.SentinelStart;
         public const int NORROLIO_SHOWLOGON = (int)WindowMessageEnum.ShowFingerLogon;
         public const int NORROLIO_TOOLEFT = (int)WindowMessageEnum.ShowEnrollTooLeft;
-        public const int NORROLIO_TOORIGH = (int)WindowMessageEnum.ShowEnrollTooRight;
+        public const int NORROLIO_TOORIGHT = (int)WindowMessageEnum.ShowEnrollTooRight;
         public const int NORROLIO_TOOSHORT = (int)WindowMessageEnum.ShowEnrollTooShort;
         public const int NORROLIO_SAVEENROLLEDFIRST = (int)WindowMessageEnum.ShowEnrollUnknown;
         public const int NORROLIO_ENROLLEND = (int)WindowMessageEnum.FingerCommit;

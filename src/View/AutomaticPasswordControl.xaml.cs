@@ -100,7 +100,7 @@ namespace NORROLIO.View
                     {
                         if (e.OriginalSource.GetType() == typeof(TextBlock))
                         {
-                            ClearSeletedItems();
+                            ClearSelectedItems();
                             listView.SelectionMode = SelectionMode.Single;
                         }
                     }
@@ -123,7 +123,7 @@ namespace NORROLIO.View
                     {
                         if (e.OriginalSource.GetType() == typeof(TextBlock))
                         {
-                            ClearSeletedItems();
+                            ClearSelectedItems();
                             listView.SelectionMode = SelectionMode.Single;
                         }
                     }
@@ -159,7 +159,7 @@ namespace NORROLIO.View
                 }
                 else
                 {
-                    ClearSeletedItems();
+                    ClearSelectedItems();
                 }
                 
             });
@@ -206,7 +206,7 @@ namespace NORROLIO.View
         /// <summary>
         /// Leaves the view model list holding just the current site, or empty when there is none.
         /// </summary>
-        private void ClearSeletedItems()
+        private void ClearSelectedItems()
         {
 
             AutomaticPasswordViewModel vm = this.DataContext as AutomaticPasswordViewModel;

@@ -74,7 +74,7 @@ namespace NORROLIO.View
                     {
                         if (e.OriginalSource.GetType() == typeof(TextBlock))
                         {
-                            ClearSeletedItems();
+                            ClearSelectedItems();
                             lvWebsitList.SelectionMode = SelectionMode.Single;                            
                         }
                     }
@@ -97,7 +97,7 @@ namespace NORROLIO.View
                     {
                         if (e.OriginalSource.GetType() == typeof(TextBlock))
                         {
-                            ClearSeletedItems();
+                            ClearSelectedItems();
                             lvWebsitList.SelectionMode = SelectionMode.Single;
                         }
                     }
@@ -134,7 +134,7 @@ namespace NORROLIO.View
                 }
                 else
                 {
-                    ClearSeletedItems();
+                    ClearSelectedItems();
                 }
 
 
@@ -157,7 +157,7 @@ namespace NORROLIO.View
         /// Resets the view model list to just the current item, or leaves it empty when there is
         /// none.
         /// </summary>
-        private void ClearSeletedItems()
+        private void ClearSelectedItems()
         {
 
             AutomaticPasswordEditViewModel vm = this.DataContext as AutomaticPasswordEditViewModel;

@@ -106,7 +106,7 @@ namespace NORROLIO.View
                         // the current IDs.
                         if (e.OriginalSource.GetType() == typeof(TextBlock))
                         {
-                            ClearSeletedItems();
+                            ClearSelectedItems();
                             listView.SelectionMode = SelectionMode.Single;
                             return;
                         }
@@ -126,7 +126,7 @@ namespace NORROLIO.View
                     {
                         if (e.OriginalSource.GetType() == typeof(TextBlock))
                         {
-                            ClearSeletedItems();
+                            ClearSelectedItems();
                             listView.SelectionMode = SelectionMode.Single;
                         }
                     }
@@ -146,7 +146,7 @@ namespace NORROLIO.View
             this.selectedFingerIDs = new List<int>();
         }
 
-        private void ClearSeletedItems()
+        private void ClearSelectedItems()
         {
             selectedFingerIDs.Clear();
         }
@@ -170,7 +170,7 @@ namespace NORROLIO.View
                     }
                 }
             }
-            // The same list instance is assigned every time, so ClearSeletedItems also empties
+            // The same list instance is assigned every time, so ClearSelectedItems also empties
             // what the delete button holds.
             this.btnDelete.CommandParameter = selectedFingerIDs;
         }

@@ -100,7 +100,7 @@ namespace NORROLIO.ViewModel
         /// <summary>
         ///     Gets or sets currentSampleNo
         /// </summary>
-        public int CurrentSampleNo
+        public new int CurrentSampleNo
         {
             get
             {

@@ -201,7 +201,7 @@ namespace NORROLIO.ViewModel
                         // refreshed so they show the imported data. The user is then treated as
                         // logged on.
                         SystemSettingViewModel.Instance.Init();
-                        MainWindowViewModel.Instance.RefreshFingerDataAndLeftItemStated();
+                        MainWindowViewModel.Instance.RefreshFingerDataAndLeftItemState();
                         if (!MainWindowViewModel.Instance.IsLogon)
                         {
                             MainWindowViewModel.Instance.IsLogon = true;
@@ -255,7 +255,7 @@ namespace NORROLIO.ViewModel
         /// </summary>
         private bool Verify()
         {
-            bool flag = true;
+            bool isValid = true;
 
             if (this.currentType == WindowType.Export)
             {
@@ -279,25 +279,25 @@ namespace NORROLIO.ViewModel
             if (string.IsNullOrEmpty(this.PassWord))
             {
                 NORROLIOMessageBoxViewModel.ShowMessage(this, (string)Application.Current.TryFindResource("IDS_PASS_IS_NULL"), MessageType.OKType, IconType.ErrorImageTemplate);
-                flag = false;
+                isValid = false;
             }
             else if (this.PassWord.Length < 8)
             {
                 NORROLIOMessageBoxViewModel.ShowMessage(this, string.Format((string)Application.Current.TryFindResource("IDS_STRING_PWDMINLEN"), "8"), MessageType.OKType, IconType.InformationImageTemplate);
-                flag = false;
+                isValid = false;
             }
             else if (this.PassWord.Length > 50)
             {
                 NORROLIOMessageBoxViewModel.ShowMessage(this, string.Format((string)Application.Current.TryFindResource("IDS_STRING_PWDMAXLEN"), "50"), MessageType.OKType, IconType.InformationImageTemplate);
-                flag = false;
+                isValid = false;
             }
             else if (this.currentType == WindowType.Export && this.ConfirmPWD != this.PassWord)
             {
                 NORROLIOMessageBoxViewModel.ShowMessage(this, (string)Application.Current.TryFindResource("IDS_PASSWORD_NOT_MATCH"), MessageType.OKType, IconType.ErrorImageTemplate);
-                flag = false;
+                isValid = false;
             }
 
-            return flag;
+            return isValid;
         }
     }
 }

@@ -186,7 +186,7 @@ namespace NORROLIO.ViewModel
                     // reports success.
                     if (ffio.ShowDialog() == true)
                     {
-                        MainWindowViewModel.Instance.RefreshFingerDataAndLeftItemStated();
+                        MainWindowViewModel.Instance.RefreshFingerDataAndLeftItemState();
                         ExportEnable = true;
                     }
                 }

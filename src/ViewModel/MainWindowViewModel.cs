@@ -499,9 +499,9 @@ namespace NORROLIO.ViewModel
             }
         }
         /// <summary>
-        /// RefreshFingerDataAndLeftItemStated
+        /// RefreshFingerDataAndLeftItemState
         /// </summary>
-        public void RefreshFingerDataAndLeftItemStated()
+        public void RefreshFingerDataAndLeftItemState()
         {
             // Reload before recomputing menu state, since SetItemIsEnabled derives IsHasFinger
             // from FingerList.
@@ -789,7 +789,7 @@ namespace NORROLIO.ViewModel
                     case ItemNameEnum.FingerprintEnroll:
                         this.Items.FirstOrDefault().ItemIsSelect = true;
                         // Refreshing first makes IsHasFinger current before the page is chosen.
-                        Instance.RefreshFingerDataAndLeftItemStated();
+                        Instance.RefreshFingerDataAndLeftItemState();
                         // When logged on, the second page is shown. Otherwise, with a finger, the
                         // second page plus finger verification is shown; without one, the first
                         // page is shown, flagged with whether a Windows password is set.

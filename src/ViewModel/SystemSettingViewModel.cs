@@ -215,14 +215,14 @@ namespace NORROLIO.ViewModel
         {
             // Any difference from a fresh service read counts as a change, and that read also
             // resets SettingMessage.
-            return !IsEqualed(this.SystemSettingItem, this.GetSetting());
+            return !IsEqual(this.SystemSettingItem, this.GetSetting());
         }
 
         /// <summary>
         /// Compares the public properties of the static type T and skips RelayCommand properties. A
         /// null argument means not equal.
         /// </summary>
-        private bool IsEqualed<T>(T obj1, T obj2)
+        private bool IsEqual<T>(T obj1, T obj2)
         {
             if (obj1 == null || obj2 == null)
             {
