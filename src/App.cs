@@ -196,7 +196,7 @@ namespace NORROLIO
             }
             catch (Exception ex)
             {
-                NORROLIO.Common.LogHelper.WriteException(ex, "InitUserData");
+                LogHelper.WriteException(ex, "InitUserData");
             }
             // Only a reported value of exactly 1 counts as administrator. If the call fails, the
             // value stays 0.
@@ -225,7 +225,7 @@ namespace NORROLIO
             }
             catch (Exception exp)
             {
-                NORROLIO.Common.LogHelper.WriteException(exp, "GetProcessUserName PID parameter:" + pID);
+                LogHelper.WriteException(exp, "GetProcessUserName PID parameter:" + pID);
                 // On a WMI failure the owner is reported as "SYSTEM", so that process is not
                 // treated as the current user's instance.
                 processOwnerName = "SYSTEM";
@@ -250,7 +250,7 @@ namespace NORROLIO
             }
             catch (Exception ex)
             {
-                NORROLIO.Common.LogHelper.WriteException(ex, "GetCurrentUserName()");
+                LogHelper.WriteException(ex, "GetCurrentUserName()");
             }
         }
 
@@ -279,13 +279,13 @@ namespace NORROLIO
                     }
                     catch (AccessViolationException exp)
                     {
-                        NORROLIO.Common.LogHelper.WriteException(exp, "GetExistCurrentProcess()");
+                        LogHelper.WriteException(exp, "GetExistCurrentProcess()");
                     }
                 }
             }
             catch (Exception ex)
             {
-                NORROLIO.Common.LogHelper.WriteException(ex);
+                LogHelper.WriteException(ex);
             }
             return null;
         }
@@ -295,8 +295,8 @@ namespace NORROLIO
         {
             try
             {
-                NORROLIO.Common.LogHelper.Init();
-                NORROLIO.Common.LogHelper.Write("---------------------------------------------Program start---------------------------------------------------");
+                LogHelper.Init();
+                LogHelper.Write("---------------------------------------------Program start---------------------------------------------------");
                 IsReceivePowerMessage = false;
                 // An unnamed placeholder, so the field is not null before the RunAsAdmin path
                 // swaps in the named mutex. Only a COMException is caught here.
@@ -304,7 +304,7 @@ namespace NORROLIO
             }
             catch (COMException cex)
             {
-                NORROLIO.Common.LogHelper.WriteException(cex, "adminMutex exception");
+                LogHelper.WriteException(cex, "adminMutex exception");
             }
         }
         public void Dispose()
@@ -320,14 +320,14 @@ namespace NORROLIO
         public static void ResetEnrollCom(OpenSessionCode sessionCode)
         {
             // A null NORROLIOCom or a failing reset is logged and never thrown to the caller.
-            NORROLIO.Common.LogHelper.WriteWithMethod();
+            LogHelper.WriteWithMethod();
             try
             {
                 NORROLIOCom.ResetBioDevice(sessionCode);
             }
             catch (Exception ex)
             {
-                NORROLIO.Common.LogHelper.WriteException(ex, "ResetEnrollCom");
+                LogHelper.WriteException(ex, "ResetEnrollCom");
             }
 
         }
@@ -346,7 +346,7 @@ namespace NORROLIO
             }
             catch (Exception ex)
             {
-                NORROLIO.Common.LogHelper.WriteException(ex, "IsInvalidUser");
+                LogHelper.WriteException(ex, "IsInvalidUser");
                 return false;
             }
 
@@ -365,7 +365,7 @@ namespace NORROLIO
                 if (e.Args != null && e.Args.Length > 0)
                 {
                     _startArgs = e.Args[0];
-                    NORROLIO.Common.LogHelper.Write(string.Format("Start Args:{0}", string.IsNullOrEmpty(_startArgs) ? "null" : _startArgs));
+                    LogHelper.Write(string.Format("Start Args:{0}", string.IsNullOrEmpty(_startArgs) ? "null" : _startArgs));
                     if (_startArgs.Equals(RunAsAdmin))
                     {
                         try
@@ -378,7 +378,7 @@ namespace NORROLIO
                         }
                         catch (Exception ex)
                         {
-                            NORROLIO.Common.LogHelper.WriteException(ex, "Start Exception!");
+                            LogHelper.WriteException(ex, "Start Exception!");
                         }
                     }
                 }
@@ -399,7 +399,7 @@ namespace NORROLIO
                         // Posted rather than sent, so this process does not wait on the other
                         // window before exiting.
                         SafeNativeMethods.PostMessage(NORROLIOMainWindowHandle, ShowMainWindowMsg, IntPtr.Zero, IntPtr.Zero);
-                        NORROLIO.Common.LogHelper.Write(string.Format("MainWindow Handle:{0}  Message Type:{1}", NORROLIOMainWindowHandle, ShowMainWindowMsg));
+                        LogHelper.Write(string.Format("MainWindow Handle:{0}  Message Type:{1}", NORROLIOMainWindowHandle, ShowMainWindowMsg));
                     }
                     ExitApp();
                     return;
@@ -411,9 +411,9 @@ namespace NORROLIO
                 // window forward. Shutdown after the dialog goes through OnExit.
                 if (IsInvalidUser())
                 {
-                    NORROLIO.Common.LogHelper.WriteWithMethod("IsInvalidUser() start");
-                    NORROLIOMessageBoxViewModel.ShowDialog((string)Application.Current.TryFindResource("IDS_STRING_USERNOACCESS"), NORROLIO.Common.MessageType.OKType, NORROLIO.Common.IconType.ErrorImageTemplate);
-                    NORROLIO.Common.LogHelper.WriteWithMethod("IsInvalidUser() end");
+                    LogHelper.WriteWithMethod("IsInvalidUser() start");
+                    NORROLIOMessageBoxViewModel.ShowDialog((string)Application.Current.TryFindResource("IDS_STRING_USERNOACCESS"), MessageType.OKType, IconType.ErrorImageTemplate);
+                    LogHelper.WriteWithMethod("IsInvalidUser() end");
 
 
                     Application.Current.Shutdown();
@@ -422,13 +422,13 @@ namespace NORROLIO
 
                 #endregion
                 ShowWindow();
-                NORROLIO.Common.LogHelper.Write("start completed!");
+                LogHelper.Write("start completed!");
                 // Reached only when the main window was shown without an exception.
                 base.OnStartup(e);
             }
             catch (NullReferenceException ex)
             {
-                NORROLIO.Common.LogHelper.WriteException(ex, "Start Exception!");
+                LogHelper.WriteException(ex, "Start Exception!");
                 Application.Current.Shutdown();
             }
         }
@@ -466,7 +466,7 @@ namespace NORROLIO
             {
                 if (NORROLIOCom == null)
                 {
-                    NORROLIO.Common.LogHelper.Write("NORROLIOCom==null");
+                    LogHelper.Write("NORROLIOCom==null");
                     ShowErrorDialog();
                     return false;
                 }
@@ -474,7 +474,7 @@ namespace NORROLIO
             }
             catch (Exception ex)
             {
-                NORROLIO.Common.LogHelper.WriteException(ex, "OpenSession(0)");
+                LogHelper.WriteException(ex, "OpenSession(0)");
                 ShowErrorDialog();
                 return false;
             }
@@ -493,7 +493,7 @@ namespace NORROLIO
             // true.
             if (IsCanShowErrorDialog(message2) && IsCanShowErrorDialog(message))
             {
-                NORROLIOMessageBoxViewModel.ShowMessage(message2, NORROLIO.Common.MessageType.OKType, NORROLIO.Common.IconType.ErrorImageTemplate);
+                NORROLIOMessageBoxViewModel.ShowMessage(message2, MessageType.OKType, IconType.ErrorImageTemplate);
             }
             return true;
         }
@@ -526,7 +526,7 @@ namespace NORROLIO
             }
             catch (Exception ex)
             {
-                NORROLIO.Common.LogHelper.WriteWithMethod(ex.Message);
+                LogHelper.WriteWithMethod(ex.Message);
             }
             return true;
         }
@@ -543,8 +543,8 @@ namespace NORROLIO
                     NORROLIOCom.NotifyPWBank();
                 }
             }
-            NORROLIO.Common.LogHelper.Write("-------------------------------------------------Program exit------------------------------------------------");
-            NORROLIO.Common.LogHelper.UnLoad();
+            LogHelper.Write("-------------------------------------------------Program exit------------------------------------------------");
+            LogHelper.UnLoad();
             // Environment.Exit ends the process at once. Nothing placed after an ExitApp call
             // runs, so exit work must go before this line.
             Environment.Exit(0);
@@ -571,7 +571,7 @@ namespace NORROLIO
             NORROLIOMainMutex = new Mutex(true, MutexName, out isNotExist);
             if (!isNotExist)
             {
-                NORROLIO.Common.LogHelper.Write("Program is already running");
+                LogHelper.Write("Program is already running");
             }
             return isNotExist;
         }
@@ -582,7 +582,7 @@ namespace NORROLIO
             NORROLIOAdministratorMutex = new Mutex(true, MutexAdminName, out isNotExist);
             if (!isNotExist)
             {
-                NORROLIO.Common.LogHelper.Write("Program is already running as admin");
+                LogHelper.Write("Program is already running as admin");
             }
             return isNotExist;
         }
@@ -600,12 +600,12 @@ namespace NORROLIO
             }
             catch (WaitHandleCannotBeOpenedException)
             {
-                NORROLIO.Common.LogHelper.Write("Mutex does not exist.");
+                LogHelper.Write("Mutex does not exist.");
                 exists = false;
             }
             catch (UnauthorizedAccessException ex)
             {
-                NORROLIO.Common.LogHelper.Write("Unauthorized access: {0}", ex.Message);
+                LogHelper.Write("Unauthorized access: {0}", ex.Message);
                 exists = false;
             }
             return exists;
@@ -625,7 +625,7 @@ namespace NORROLIO
                         LOAD_LIBRARY_AS_DATAFILE | LOAD_WITH_ALTERED_SEARCH_PATH);
             if (wndLib == IntPtr.Zero)
             {
-                NORROLIO.Common.LogHelper.Write("load TosMUILang.dll failed");
+                LogHelper.Write("load TosMUILang.dll failed");
             }
             else
             {
@@ -639,17 +639,17 @@ namespace NORROLIO
                 // this path stays empty, filePath becomes the folder itself, File.Exists is false,
                 // and the default dictionary below is used.
                 languageFilePath = @"\Lang\" + _currentLanguage + ".xaml";
-                NORROLIO.Common.LogHelper.Write(string.Format("Current Language:{0}", _currentLanguage));
+                LogHelper.Write(string.Format("Current Language:{0}", _currentLanguage));
             }
 
             try
             {
                 String s = Process.GetCurrentProcess().MainModule.FileName;
                 String filePath = Directory.GetParent(s).FullName + languageFilePath;
-                NORROLIO.Common.LogHelper.Write(String.Format("Will open Language path:{0}", filePath));
+                LogHelper.Write(String.Format("Will open Language path:{0}", filePath));
                 if (File.Exists(filePath))
                 {
-                    NORROLIO.Common.LogHelper.Write(string.Format("Current Language path:{0}", filePath));
+                    LogHelper.Write(string.Format("Current Language path:{0}", filePath));
                     // If the file's root is not a ResourceDictionary, the cast yields null and the
                     // default language file is used.
                     using (FileStream langStream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
@@ -660,12 +660,12 @@ namespace NORROLIO
             }
             catch (System.IO.FileNotFoundException ex)
             {
-                NORROLIO.Common.LogHelper.WriteException(ex);
+                LogHelper.WriteException(ex);
             }
 
             if (currentLangResource == null)
             {
-                NORROLIO.Common.LogHelper.Write(string.Format("Current Language path:{0}", DefaultLangPath));
+                LogHelper.Write(string.Format("Current Language path:{0}", DefaultLangPath));
                 currentLangResource = LoadComponent(new Uri(DefaultLangPath, UriKind.Relative)) as ResourceDictionary;
             }
             #endregion
@@ -703,13 +703,13 @@ namespace NORROLIO
             }
             catch (Exception ex)
             {
-                NORROLIO.Common.LogHelper.WriteException(ex);
+                LogHelper.WriteException(ex);
             }
             // Converts dots per inch into percent of 96. For example, 144 gives 150 and 120 gives
             // 125. If the native calls fail, the result is 0, and the CurrentDPI getter tries
             // again on the next read.
             _currentDPI = (int)((_currentDPI / 96f) * 100f);
-            NORROLIO.Common.LogHelper.Write(string.Format("Current System DPI:{0}%", _currentDPI));
+            LogHelper.Write(string.Format("Current System DPI:{0}%", _currentDPI));
 
             return _currentDPI;
         }
@@ -730,10 +730,10 @@ namespace NORROLIO
             }
             catch (Exception ex)
             {
-                NORROLIO.Common.LogHelper.WriteException(ex);
+                LogHelper.WriteException(ex);
             }
 
-            NORROLIO.Common.LogHelper.Write(string.Format("NORROLIO Get DPI Value:{0}", fontSizeValue));
+            LogHelper.Write(string.Format("NORROLIO Get DPI Value:{0}", fontSizeValue));
 
             return fontSizeValue.ToString();
         }

@@ -115,7 +115,7 @@ namespace NORROLIO
             };
             // Focus returns to the first list that still holds a selection. This depends on the
             // arrow handlers clearing the selection of the list they leave.
-            NORROLIO.ViewModel.MainWindowViewModel.Instance.CloseOnTabEvent += () => { if (enrollListbox.SelectedIndex >= 0) { enrollListbox.Focus(); return; } if (browseListbox.SelectedIndex >= 0) { browseListbox.Focus(); return; } if (fingerListbox.SelectedIndex >= 0) { fingerListbox.Focus(); return; } if (importlistbox.SelectedIndex >= 0) { importlistbox.Focus(); return; } if (settinglistbox.SelectedIndex >= 0) { settinglistbox.Focus(); return; } };
+            MainWindowViewModel.Instance.CloseOnTabEvent += () => { if (enrollListbox.SelectedIndex >= 0) { enrollListbox.Focus(); return; } if (browseListbox.SelectedIndex >= 0) { browseListbox.Focus(); return; } if (fingerListbox.SelectedIndex >= 0) { fingerListbox.Focus(); return; } if (importlistbox.SelectedIndex >= 0) { importlistbox.Focus(); return; } if (settinglistbox.SelectedIndex >= 0) { settinglistbox.Focus(); return; } };
             InitWindowsPosition();
         }
 
@@ -457,19 +457,19 @@ namespace NORROLIO
                     break;
 
                 case NORROLIOMessageDefine.NORROLIO_TOOLEFT:
-                    NORROLIO.ViewModel.EnrollShowImageViewModel.ShowImageView((ImageBrush)Application.Current.TryFindResource("TooLeftBrush"));
+                    EnrollShowImageViewModel.ShowImageView((ImageBrush)Application.Current.TryFindResource("TooLeftBrush"));
                     break;
 
                 case NORROLIOMessageDefine.NORROLIO_TOORIGHT:
-                    NORROLIO.ViewModel.EnrollShowImageViewModel.ShowImageView((ImageBrush)Application.Current.TryFindResource("TooRightBrush"));
+                    EnrollShowImageViewModel.ShowImageView((ImageBrush)Application.Current.TryFindResource("TooRightBrush"));
                     break;
 
                 case NORROLIOMessageDefine.NORROLIO_TOOSHORT:
-                    NORROLIO.ViewModel.EnrollShowImageViewModel.ShowImageView((ImageBrush)Application.Current.TryFindResource("TooShortBrush"));
+                    EnrollShowImageViewModel.ShowImageView((ImageBrush)Application.Current.TryFindResource("TooShortBrush"));
                     break;
 
                 case NORROLIOMessageDefine.NORROLIO_SAVEENROLLEDFIRST:
-                    NORROLIO.ViewModel.EnrollShowImageViewModel.ShowImageView((ImageBrush)Application.Current.TryFindResource("UnKnowtBrush"));
+                    EnrollShowImageViewModel.ShowImageView((ImageBrush)Application.Current.TryFindResource("UnKnowtBrush"));
                     break;
 
                 case WM_DEVICECHANGE:
@@ -626,7 +626,7 @@ namespace NORROLIO
                     LogHelper.WriteException(ex);
                     return;
                 }
-                MainWindowViewModel.Instance.ShowPage(new EnrollFifthControl { DataContext = new EnrollFifthViewModel(NORROLIO.ViewModel.FingerDataAccess.Instance.SelectFingerPrintID.ToString()) });
+                MainWindowViewModel.Instance.ShowPage(new EnrollFifthControl { DataContext = new EnrollFifthViewModel(FingerDataAccess.Instance.SelectFingerPrintID.ToString()) });
             }
         }
         bool sensorDeviceChanged = false;
@@ -765,7 +765,7 @@ namespace NORROLIO
         protected override void OnClosing(CancelEventArgs e)
         {
             // A cancelled close keeps the device notification and system event handlers in place.
-            e.Cancel = !NORROLIO.ViewModel.MainWindowViewModel.Instance.ShowCloseConfirm();
+            e.Cancel = !MainWindowViewModel.Instance.ShowCloseConfirm();
             if (e.Cancel)
             {
                 return;
@@ -1008,7 +1008,7 @@ namespace NORROLIO
 
         private void CommandBinding_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            NORROLIO.ViewModel.MainWindowViewModel.Instance.HelpCommand.Execute(e.Parameter);
+            MainWindowViewModel.Instance.HelpCommand.Execute(e.Parameter);
         }
 
         #endregion bing help

@@ -29,7 +29,7 @@ namespace NORROLIO.View
             {
                 if (e.Key == Key.Tab)
                 {
-                    NORROLIO.ViewModel.MainWindowViewModel.Instance.SetFirstItemSelected();
+                    MainWindowViewModel.Instance.SetFirstItemSelected();
                 }
             });
             // This is captured once at construction. The arrow handler keeps using this instance

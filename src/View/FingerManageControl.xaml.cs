@@ -198,7 +198,7 @@ namespace NORROLIO.View
             }
             catch (Exception ex)
             {
-                NORROLIO.Common.LogHelper.WriteException(ex);
+                LogHelper.WriteException(ex);
             }
         }
 

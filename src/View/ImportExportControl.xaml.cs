@@ -19,7 +19,7 @@ namespace NORROLIO.View
             {
                 if (e.Key == Key.Tab)
                 {
-                    NORROLIO.ViewModel.MainWindowViewModel.Instance.SetFirstItemSelected();
+                    MainWindowViewModel.Instance.SetFirstItemSelected();
                 }
             });
         }
