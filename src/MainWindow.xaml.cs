@@ -783,18 +783,6 @@ namespace NORROLIO
 
         #region Override
 
-        [DllImport("user32.dll", EntryPoint = "SetProcessDPIAware")]
-        static internal extern Boolean SetProcessDPIAware();
-
-        [DllImport("user32")]
-        private static extern IntPtr GetDC(IntPtr ptr);
-
-        [DllImport("Gdi32.dll")]    //需要引用Gdi32.dll,这是一套图形设备接口（GDI）函数
-        public static extern int GetDeviceCaps(    //该函数功能是取特定设备的设备环境信息
-             IntPtr hdc,                          // 设备环境句柄
-             int nIndex                           // 索引的信息
-             );
-
         /// <summary>
         /// 获取显示器DPI
         /// </summary>
@@ -802,11 +790,11 @@ namespace NORROLIO
         {
             // The process is marked DPI aware first, so GetDeviceCaps reports the real screen DPI
             // rather than a scaled 96.
-            SetProcessDPIAware();
+            App.SafeNativeMethods.SetProcessDPIAware();
             try
             {
-                IntPtr hdc = GetDC(IntPtr.Zero);    //得到屏幕的DC,即全屏幕的句柄
-                int dpi = GetDeviceCaps(hdc, LOGPIXELSX);   //屏幕水平方向DPI
+                IntPtr hdc = App.SafeNativeMethods.GetDC(IntPtr.Zero);    //得到屏幕的DC,即全屏幕的句柄
+                int dpi = App.SafeNativeMethods.GetDeviceCaps(hdc, LOGPIXELSX);   //屏幕水平方向DPI
                 App.SafeNativeMethods.ReleaseDC(IntPtr.Zero, hdc);
                 return dpi;
             }
